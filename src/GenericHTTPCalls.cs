@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GenericHTTPCalls
+{
+    public static Coroutine BlockCheck(System.Action<AppHealth> onSuccess, System.Action<string> onFail)
+    {
+        // The installed version is sent as a query parameter so the server can judge this build.
+        return HTTPCall.APIGet("misc/versions", string.Format("installedVersion={0}", Application.version),
+            (bool success, Dictionary<string, string> headers, string body) =>
+            {
+                if (success)
+                {
+                    try
+                    {
+                        AppHealth appHealth = JsonUtility.FromJson<AppHealth>(body);
+                        onSuccess(appHealth);
+                    }
+                    catch
+                    {
+                        onFail(body);
+                    }
+                }
+                else
+                {
+                    onFail(body);
+                }
+            });
+    }
+}

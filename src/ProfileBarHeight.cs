@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class ProfileBarHeight : MonoBehaviour
+{
+    RectTransform myTr
+    {
+        get
+        {
+            return (RectTransform)transform;
+        }
+    }
+
+    void OnEnable()
+    {
+        // SetHeight is empty, so the subscription currently has no effect on layout.
+        Debug.Log("Profile Bar Heght", gameObject);
+        ProfileBar.onBarHeightChanged += SetHeight;
+    }
+
+    void SetHeight(float barHeight)
+    {
+    }
+
+    void OnDisable()
+    {
+        // Unsubscribes only while GameManager exists.
+        if (GameManager.exists)
+            ProfileBar.onBarHeightChanged -= SetHeight;
+    }
+}
