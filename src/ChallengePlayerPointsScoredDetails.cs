@@ -8,7 +8,7 @@ public class ChallengePlayerPointsScoredDetails : ChallengePlayerPointsDetails
 		base.SetPointsValue(categoryPoints);
 		// Runs after the base class sets the text, so the hat-trick note is appended to the total.
 		// An empty category list adds nothing, but a null list throws here.
-		var hatTrick = categoryPoints.FindAll(temp => temp.category == (int)ChallengePointsCategory.Hattrick);
+		var hatTrick = categoryPoints.FindAll(temp => temp.category == (int)ChallengePointsCategory.HatTrick);
 		if(hatTrick != null && hatTrick.Count > 0)
 		{
 			var points = 0;

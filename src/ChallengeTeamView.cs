@@ -62,7 +62,7 @@ public class ChallengeTeamView : TeamView
     {
         if (show)
         {
-            NavigationState state = showOpponent ? NavigationState.ChallengeUserInfoOpponentShowing : NavigationState.ChallengeUserInfoShowing;
+            NavigationState state = showOpponent ? NavigationState.Challenges_TeamOpponent : NavigationState.Challenges_TeamUser;
             navPage.Showing(state);
         }
 

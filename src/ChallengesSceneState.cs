@@ -256,7 +256,7 @@ public class ChallengesSceneState : MonoBehaviour
 				// sent back to an earlier list.
 				if(currentChallenge != null && infoPlayer != null)
 				{
-					ShowPlayerInfo(infoPlayer, breakDownIsSold ? TeamModificationLevel.Locked : TeamModificationLevel.UnLocked, user.club.isSetupFinished);
+					ShowPlayerInfo(infoPlayer, breakDownIsSold ? TeamModificationLevel.NoModifcation : TeamModificationLevel.FullModification, user.club.isSetupFinished);
 					ShowViewState(ChallengeViewState.PlayerInfo);
 				}
 				else

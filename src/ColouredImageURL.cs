@@ -1,5 +1,4 @@
 using UnityEngine;
-using PlayerExtensions;
 
 /// <summary>
 /// Image loader that tints the placeholder and shows loaded sprites untinted.

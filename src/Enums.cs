@@ -286,11 +286,6 @@ public enum TeamPosition {
 	Bench
 }
 
-/// <summary>
-/// Signature matches WheelMiniGameController.UserRefreshed, which subscribes to User.UserRefreshed.
-/// </summary>
-public delegate void UserRefreshedHandler(PClub club);
-
 public enum WinningsFooter {
 	None,
 	Half,

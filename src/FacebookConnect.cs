@@ -313,7 +313,7 @@ public class FacebookConnect
                     }
                     else
                     {
-                        GameManager.ShowErrorException(LanguageManager.Get("failed_fb_join"), null, body, "defaultErrorMessage", errorType: "NoIdentity");
+                        GameManager.ShowErrorException(LanguageManager.Get("failed_fb_join"), null, body, "defaultErrorMessage", errorCode: "NoIdentity");
                         onFail("connection_fail");
                     }
                 }

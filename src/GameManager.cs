@@ -479,7 +479,7 @@ public class GameManager : MonoBehaviour
     public void LoadChallenges(bool showCurrentChallenges)
     {
         SetShowCurrentChallenges(showCurrentChallenges);
-        NavigationManager.LoadScene(SolmebexScenes.Challenges, showCurrentChallenges ? NavigationState.ScreenLeft : NavigationState.ScreenRight);
+        NavigationManager.LoadScene(SolmebexScenes.Challenges, showCurrentChallenges ? NavigationState.Challenges_Current : NavigationState.Challenges_Previous);
     }
 
     public void SetShowCurrentChallenges(bool currentNotPrevious)

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AWSS3Lib;
-using ProtoBuf;
 
 /// <summary>
 /// Local image cache keyed by URL, stored in one serialized file.

@@ -224,7 +224,7 @@ public class LandingPageController : SceneController
 							if (success) {
 								user.RefreshData ((ready) => {
 									if (ready) {
-										NavigationManager.SetHomeItem ();
+										NavigationManager.SetHomeItem (null);
 										NavigationManager.LoadScene (SolmebexScenes.TeamSelection);
 									}
 								}, true, true);

@@ -102,7 +102,7 @@ public class LeaderboardController : SceneController
 			if (records == null || records.Count == 0) {
 				noRecords.gameObject.SetActive (true);
 
-				if (GetFacebookOrGlobal () == LeaderboardFacebookGlobal.facebook)
+				if (GetFacebookOrGlobal () == LeaderboardFacebookGlobal.Facebook)
 					noRecords.text = LanguageManager.Get ("no_lead_available_fb");
 				else
 					noRecords.text = LanguageManager.Get ("no_lead_available");
@@ -221,14 +221,14 @@ public class LeaderboardController : SceneController
 
 	LeaderboardType GetLeaderboardType () {
 		// Average is active exactly when the Highest button is enabled.
-		return highestBtn.interactable ? LeaderboardType.averageWeek : LeaderboardType.highest;
+		return highestBtn.interactable ? LeaderboardType.Average : LeaderboardType.Highest;
 	}
 
 	LeaderboardScope GetLeaderboardScope () {
-		return scopeSlider.value == 0 ? LeaderboardScope.local : LeaderboardScope.national;
+		return scopeSlider.value == 0 ? LeaderboardScope.Season : LeaderboardScope.Round;
 	}
 
 	LeaderboardFacebookGlobal GetFacebookOrGlobal () {
-		return facebookSlider.value == 0 ? LeaderboardFacebookGlobal.global : LeaderboardFacebookGlobal.facebook;
+		return facebookSlider.value == 0 ? LeaderboardFacebookGlobal.Global : LeaderboardFacebookGlobal.Facebook;
 	}
 }

@@ -70,13 +70,13 @@ public class MapCanvas : MonoBehaviour {
             perksLandscape.Show(time, onComplete);
 
             if (perksPortrait.content.activeInHierarchy) {
-                perksPortrait.Hide(time);
+                perksPortrait.Hide(time, null);
             }
         } else {
             perksPortrait.Show(time, onComplete);
 
             if (perksLandscape.content.activeInHierarchy) {
-                perksLandscape.Hide(time);
+                perksLandscape.Hide(time, null);
             }
         }
 

@@ -292,7 +292,7 @@ public class MapController : SceneController {
                         // currentBuilding is still the upgraded building here, so this snaps the
                         // camera back to it almost instantly, in 0.1 s.
                         Camera.main.GetComponent<MapCamera>().ZoomTo(CalculateCameraZoomedPos((int)currentBuilding.type), 0.1f, null);
-                        mapCanvas.ShowBuildingUI(animTime);
+                        mapCanvas.ShowBuildingUI(animTime, null);
                     } else {
                         // Clubs still in setup go straight home instead of returning to the map
                         // panel.
@@ -302,7 +302,7 @@ public class MapController : SceneController {
                     FacebookShare.instance.StartPerkShare(currentPerk, callback => {
                         mapCanvas.SetCanvasBuilding(currentPerk, building.type);
                         Camera.main.GetComponent<MapCamera>().ZoomTo(CalculateCameraZoomedPos((int)currentBuilding.type), 0.1f, null);
-                        mapCanvas.ShowBuildingUI(animTime);
+                        mapCanvas.ShowBuildingUI(animTime, null);
                     }, EnumsHelper.ToDescription(currentPerk.perkType), currentPerk.level, currentPerk.description);
                 });
             });

@@ -1,4 +1,3 @@
-using Rugby.Rl.Web;
 using System;
 using System.Collections;
 using System.Collections.Generic;

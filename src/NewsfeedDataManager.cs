@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Rugby.Rl.Web;
 using UnityEngine;
 
 public class NewsfeedDataManager : DataManager<RlNewsItem> {

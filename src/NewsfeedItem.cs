@@ -1,6 +1,5 @@
 using System;
 using RenneVo.Tools;
-using Rugby.Rl.Web;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -63,7 +63,7 @@ public class PlayerPlaceholder : MonoBehaviour
     /// </summary>
     public void OnBeginDrag()
     {
-        if (pPlayer != null && !string.IsNullOrEmpty(pPlayer.id) && !locked && modLevel != TeamModificationLevel.NoModification)
+        if (pPlayer != null && !string.IsNullOrEmpty(pPlayer.id) && !locked && modLevel != TeamModificationLevel.NoModifcation)
         {
             if (RectTransformUtility.RectangleContainsScreenPoint(myTr, Input.GetTouch(0).position, Camera.main))
             {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using RenneVo.Tools;
 
 public class PlayerRecord : MonoBehaviour {
     [SerializeField]

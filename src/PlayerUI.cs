@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RenneVo.Pick3;
 
 /// <summary>
 /// Draws a player portrait through a per-instance material whose shader takes hair, facial hair and

@@ -31,7 +31,7 @@ public class RlMatch
 
 	/// <summary>
 	/// A TBD start time takes precedence over the status string. A status that does not parse falls
-	/// back to upcoming.
+	/// back to unknown.
 	/// </summary>
 	public FixtureStatus statusEnum
 	{
@@ -40,7 +40,7 @@ public class RlMatch
 			if(isStartTimeTBD)
 				return FixtureStatus.toBeDecided;
 			FixtureStatus? enumStatus = EnumsHelper.TryParse<FixtureStatus>(status);
-			return enumStatus.HasValue ? (FixtureStatus)enumStatus : FixtureStatus.upcoming;
+			return enumStatus.HasValue ? (FixtureStatus)enumStatus : FixtureStatus.unknown;
 		}
 	}
 }
@@ -56,14 +56,14 @@ public class RlMatchTeam
 	public int score;
 
    /// <summary>
-   /// A result that does not parse, including null, gives NotSet.
+   /// A result that does not parse, including null, gives unknown.
    /// </summary>
    public FixtureResult resultEnum
 	{
 		get
 		{
 			FixtureResult? enumResult = EnumsHelper.TryParse<FixtureResult>(result);
-			return enumResult.HasValue ? (FixtureResult)enumResult : FixtureResult.NotSet;
+			return enumResult.HasValue ? (FixtureResult)enumResult : FixtureResult.unknown;
 		}
 	}
 }

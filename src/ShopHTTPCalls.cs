@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using RenneVo.Tools;
-using RenneVo.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;

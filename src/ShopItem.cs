@@ -43,7 +43,7 @@ public class ShopItem : MonoBehaviour
             price.text = shopItem.localisedPriceString;
         }
 
-        img.Initialise(shopItem.pic, setActive: true);
+        img.Initialise(shopItem.pic, saveLocally: true);
     }
 
     public void OnClick()

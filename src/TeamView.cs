@@ -1,7 +1,6 @@
 using System;
 using RenneVo.Tools;
 using UnityEngine;
-using Networking;
 using UnityEngine.UI;
 
 /// <summary>

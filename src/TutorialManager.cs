@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AWSS3Lib;
-using ProtoBuf;
 
 /// <summary>
 /// Singleton overlay that shows one tutorial per scene, state and pre-setup flag, and persists

@@ -1,0 +1,7 @@
+namespace RenneVo.Tools
+{
+	public enum DuplicateState
+	{
+		None
+	}
+}

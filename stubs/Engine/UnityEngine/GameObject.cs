@@ -1,0 +1,272 @@
+// Stand-in for the Unity engine: GameObject, Component, Behaviour and their lookups.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfValue = true;
+        internal bool keepOnLoad;
+        /// <summary>An asset (prefab or its parts): never live, no lifecycle.</summary>
+        internal bool isAsset;
+        /// <summary>Made for a serialized field: stands for an asset that isn't here.</summary>
+        internal bool isPlaceholder;
+        internal bool live;
+
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, new Type[0]) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            isAsset = EngineLoop.building != null && EngineLoop.building.asAsset;
+            components_Add(new RectTransform());
+            EngineLoop.Register(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        void components_Add(Component c)
+        {
+            c.gameObjectValue = this;
+            components.Add(c);
+        }
+
+        public Transform transform { get { return (Transform)components[0]; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return activeSelfValue; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!activeSelfValue || destroyed) return false;
+                Transform p = transform.parent;
+                return p == null ? true : p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public UnityEngine.SceneManagement.Scene scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene(); } }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value) return;
+            var before = EngineLoop.ActiveStates(this);
+            activeSelfValue = value;
+            EngineLoop.ApplyActiveChanges(before);
+        }
+
+        public bool CompareTag(string t) { return tag == t; }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type type)
+        {
+            if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                {
+                    if (req != null && Find(req) == null) AddComponent(SerializedFields.Concrete(req));
+                }
+            }
+            var c = (Component)Activator.CreateInstance(type, true);
+            components_Add(c);
+            EngineLoop.ComponentAdded(c);
+            return c;
+        }
+
+        Component Find(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            }
+            return null;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            Component c = Find(type);
+            if (c == null && isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !SerializedFields.Concrete(type).IsAbstract)
+            {
+                c = EngineLoop.AddFilled(this, SerializedFields.Concrete(type));
+            }
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(string type)
+        {
+            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
+        }
+
+        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+
+        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            if (includeInactive || activeInHierarchy)
+            {
+                Component own = GetComponent(type);
+                if (own != null) return own;
+            }
+            foreach (Transform child in transform.children)
+            {
+                Component c = child.gameObject.GetComponentInChildren(type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var found = new List<T>();
+            Collect(found, includeInactive);
+            return found.ToArray();
+        }
+
+        void Collect<T>(List<T> found, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            found.AddRange(GetComponents<T>());
+            foreach (Transform child in transform.children) child.gameObject.Collect(found, includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!t.gameObject.activeInHierarchy) continue;
+                T c = t.gameObject.GetComponent<T>();
+                if (c != null && !c.Equals(null)) return c;
+            }
+            return default(T);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in EngineLoop.LiveObjects())
+            {
+                if (go.name == name && go.activeInHierarchy) return go;
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return EngineLoop.LiveObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return EngineLoop.LiveObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (Component c in components.ToArray())
+            {
+                if (!(c is MonoBehaviour) || c.destroyed) continue;
+                MethodInfo m = EngineLoop.FindMessage(c.GetType(), methodName, value);
+                if (m == null) continue;
+                received = true;
+                EngineLoop.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+            foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject gameObjectValue;
+
+        public GameObject gameObject { get { return gameObjectValue; } }
+        public Transform transform { get { return gameObjectValue.transform; } }
+        public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
+        public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
+
+        public bool CompareTag(string t) { return gameObjectValue.tag == t; }
+        public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
+        public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
+        public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
+        public T GetComponentInChildren<T>() { return gameObjectValue.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return gameObjectValue.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName) { gameObjectValue.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { gameObjectValue.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObjectValue.BroadcastMessage(methodName, parameter, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        [SerializeField] internal bool m_Enabled = true;
+        internal bool awoken;
+        internal bool started;
+        internal bool enabledCalled;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (gameObjectValue != null && gameObjectValue.live && gameObjectValue.activeInHierarchy && awoken)
+                {
+                    EngineLoop.SetEnabledState(this, value);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_Enabled && gameObjectValue.activeInHierarchy; } }
+    }
+}
