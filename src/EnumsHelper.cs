@@ -43,6 +43,8 @@ public static class EnumsHelper
         try
         {
             T val = (T)Enum.Parse(typeof(T), str);
+            // Enum.Parse also takes any number; one that names no member goes on to the aliases.
+            if (!Enum.IsDefined(typeof(T), val)) throw new ArgumentException(str);
             return val;
         }
         catch (Exception)

@@ -194,7 +194,7 @@ public class LandingPageController : SceneController
 		});
 	}
 
-	private void CreateClub ()
+	public void CreateClub ()
 	{
 		CheckNickname ((isValid) => {
 			if (isValid) {

@@ -10,10 +10,9 @@ public class LoginManager
 {
     public void CheckLoginState(Action<int, string> onFail)
     {
-        var ser = new Serializer<PAuth>("SERIALIZE_KEY_PLACEHOLDER");
         // The saved auth file decides the path: no file means not logged in, a Facebook id means
         // Facebook refresh, otherwise email refresh.
-        PAuth pAuth = ser.LoadSerialized(Application.persistentDataPath + "/logo.pmb", true);
+        PAuth pAuth = AuthManager.GetUserDetails();
         if (pAuth != null)
         {
             if(!string.IsNullOrEmpty(pAuth.fbId))

@@ -40,7 +40,7 @@ public static class Device
         }
         catch (Exception e)
         {
-            output.WriteLine("Device: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message);
+            output.WriteLine("Device: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
             return true;
         }
     }

@@ -49,7 +49,7 @@ namespace Facebook.Unity
         {
             return new AccessToken
             {
-                TokenString = "fbtoken-" + Guid.NewGuid().ToString("N"),
+                TokenString = "fbtoken-" + Guid.NewGuid().ToString("N") + "|" + FB.Setting("FB_USER_ID", "100000000000001"),
                 ExpirationTime = DateTime.Now.AddDays(60),
                 Permissions = permissions.ToList(),
                 UserId = FB.Setting("FB_USER_ID", "100000000000001"),

@@ -102,9 +102,9 @@ namespace UnityEngine
             {
                 if (owner == null || depth >= MaxDepth) return null;
                 var child = new GameObject(name);
-                child.isPlaceholder = true;
                 child.transform.SetParent(owner.transform, false);
-                if (type == typeof(GameObject)) return child;
+                child.isPlaceholder = type == typeof(GameObject);
+                if (child.isPlaceholder) return child;
                 Component c = typeof(Transform).IsAssignableFrom(type) ? child.transform : child.AddComponent(type);
                 foreach (Component each in child.components.ToList()) FillFields(each, depth + 1);
                 return c;
