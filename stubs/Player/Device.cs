@@ -69,7 +69,7 @@ public static class Device
     {
         string[] nameIndex = spec.Split('#');
         int index = nameIndex.Length > 1 ? int.Parse(nameIndex[1]) : 0;
-        var found = EngineLoop.Roots().SelectMany(r => r.GetComponentsInChildren<Component>()).Where(c => c.GetType().Name == nameIndex[0]).ToList();
+        var found = EngineLoop.Roots().SelectMany(r => r.GetComponentsInChildren<Component>()).Where(c => c.GetType().Name == nameIndex[0] && c.gameObject.activeInHierarchy).ToList();
         if (index >= found.Count) throw new ArgumentException("No active " + spec);
         return found[index];
     }

@@ -122,15 +122,14 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
+        /// <summary>Depth first: the object itself, then its children that are active themselves (all with includeInactive).</summary>
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            if (includeInactive || activeInHierarchy)
-            {
-                Component own = GetComponent(type);
-                if (own != null) return own;
-            }
+            Component own = GetComponent(type);
+            if (own != null) return own;
             foreach (Transform child in transform.children)
             {
+                if (!includeInactive && !child.gameObject.activeSelf) continue;
                 Component c = child.gameObject.GetComponentInChildren(type, includeInactive);
                 if (c != null) return c;
             }
@@ -148,9 +147,11 @@ namespace UnityEngine
 
         void Collect<T>(List<T> found, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return;
             found.AddRange(GetComponents<T>());
-            foreach (Transform child in transform.children) child.gameObject.Collect(found, includeInactive);
+            foreach (Transform child in transform.children)
+            {
+                if (includeInactive || child.gameObject.activeSelf) child.gameObject.Collect(found, includeInactive);
+            }
         }
 
         public T GetComponentInParent<T>()
