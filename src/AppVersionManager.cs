@@ -69,8 +69,9 @@ public class AppVersionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Healthy unless the server names the "v6" module down or in maintenance. No answer, or no
-    /// entry for the module, tells nothing about the server and counts as healthy.
+    /// Healthy unless the server names the "v6" module down or in maintenance, which the player is
+    /// told, with the expected end of a maintenance. No answer, or no entry for the module, tells
+    /// nothing about the server and counts as healthy.
     /// </summary>
     public bool IsServerHealthy(ServerHealth sh)
     {
@@ -79,7 +80,16 @@ public class AppVersionManager : MonoBehaviour
             return true;
         }
 
-        return sh.mainStatus.currentStatusEnum == ServerState.ok;
+        switch (sh.mainStatus.currentStatusEnum)
+        {
+            case ServerState.down:
+                GameManager.ShowMessage(LanguageManager.Get("server_down"), LanguageManager.Get("notif_server_down"), LanguageManager.Get("close"));
+                return false;
+            case ServerState.maintenance:
+                GameManager.ShowMessage(LanguageManager.Get("server_maintenance"), LanguageManager.Format("notif_server_maintenance", sh.mainStatus.expectedEnd), LanguageManager.Get("close"));
+                return false;
+        }
+        return true;
     }
 
     private void ShowUpdateRequired(string latestNumber)

@@ -77,8 +77,8 @@ public class LandingPageController : SceneController
 					LoginClicked ();
 				});
 			} else {
-				// Neither connection nor server is healthy, so only the loading screen is closed
-				// and no message is shown.
+				// Neither connection nor server is healthy; the version manager has told the player,
+				// so only the loading screen is closed here.
 				GameManager.CloseLoading ();
 			}
 		});

@@ -38,7 +38,13 @@ public abstract class GameTest : IDisposable
         Directory.Delete(dataDir, true);
     }
 
-    protected static void Run(string command) { Assert.True(Device.Run(command, Console.Out)); }
+    /// <summary>Runs a device command; what the device reports (no such handler, an exception) fails the test.</summary>
+    protected static void Run(string command)
+    {
+        var output = new StringWriter();
+        Assert.True(Device.Run(command, output));
+        Assert.True(output.ToString() == "", output.ToString());
+    }
     protected static void Tap(string handler) { Run("tap " + handler); }
     protected static void Type(string field, string text) { Run("type " + field + " " + text); }
     protected static bool Until(Func<bool> condition, float seconds = 15) { return Device.Until(condition, seconds); }
@@ -88,8 +94,10 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>Logs in through the landing page, on a device where the terms were accepted before.</summary>
     protected static void LoginWithEmail(string email, string password)
     {
+        LandingPagePanels.SaveTermsStatus(true);
         Type("LandingPageController.emailIn", email);
         Type("LandingPageController.pwIn", password);
         Tap("LandingPageController.LoginClicked");

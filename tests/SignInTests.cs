@@ -89,4 +89,178 @@ public class SignInTests : GameTest
         Assert.True(Shows("clubName"));
         Assert.False(Shows("nickName"));
     }
+
+    [Theory]
+    [InlineData(true, "Test Rovers", "Map")]
+    [InlineData(false, "Test Rovers", "TeamSelect")]
+    [InlineData(false, "", "termsAndCond")]
+    public void LoggingInWithEmailRoutesByTheClubsSetup(bool finished, string clubName, string expected)
+    {
+        NewManager("coach@club.example", "secret123", clubName, finished);
+        BootToLogin();
+        LoginWithEmail("coach@club.example", "secret123");
+
+        Assert.True(Until(() => SceneName == expected || Shows(expected)));
+    }
+
+    [Fact]
+    public void AWrongPasswordShowsTheServersError()
+    {
+        NewManager("coach@club.example", "secret123");
+        BootToLogin();
+        LoginWithEmail("coach@club.example", "wrong-pass");
+
+        Assert.True(Until(() => Dialog() != null));
+        Assert.Contains("invalid_user_passwoard", Dialog());
+        Assert.Equal("LandingPage", SceneName);
+    }
+
+    [Fact]
+    public void AFirstFacebookLoginMakesAnAccountAndAsksForTheTerms()
+    {
+        Environment.SetEnvironmentVariable("FB_USER_ID", "4242");
+        BootToLogin();
+        Tap("LandingPageController.FBLoginClicked");
+
+        Assert.True(Until(() => Shows("termsAndCond")));
+        Assert.Single(State.Accounts, a => a.FacebookId == "4242");
+    }
+
+    [Fact]
+    public void ASavedLoginSignsInAgainAfterARestart()
+    {
+        LoginToMap();
+        EngineLoop.Reset();
+
+        Boot();
+        Assert.True(Until(() => SceneName == "Map"));
+    }
+
+    [Fact]
+    public void LoggingOutFromTheProfileDeletesTheSavedFilesAndShowsTheLogin()
+    {
+        LoginToMap();
+        GameManager.instance.LoadUserProfile();
+        Assert.True(Until(() => SceneName == "Profile"));
+        Tap("ProfileController.LogOut");
+        Tap("NotificationPanel.CloseMain");
+
+        Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
+        Assert.False(File.Exists(Path.Combine(dataDir, "logo.pmb")));
+        Assert.False(File.Exists(Path.Combine(dataDir, "u.pmb")));
+    }
+
+    [Fact]
+    public void ForgotPasswordOpensItsPage()
+    {
+        BootToLogin();
+        var printed = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(printed);
+        try { Tap("LandingPageController.ForgotPassword"); } finally { Console.SetOut(console); }
+
+        Assert.Contains("OpenURL: https://www.game-portal.example/forgotpassword", printed.ToString());
+    }
+
+    static void AwayFor(double seconds)
+    {
+        EngineLoop.SetFocus(false);
+        AuthManager auth = Find<AuthManager>();
+        typeof(AuthManager).GetField("_systemTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(auth, DateTime.Now.AddSeconds(-seconds));
+        EngineLoop.SetFocus(true);
+    }
+
+    [Fact]
+    public void ComingBackSoonRefreshesTheTokens()
+    {
+        State.SqsLifetime = TimeSpan.FromMinutes(14);
+        LoginToMap();
+        string token = AuthManager.a0id;
+
+        AwayFor(60);
+
+        Assert.True(Until(() => AuthManager.a0id != token));
+        Assert.Equal("Map", SceneName);
+    }
+
+    [Fact]
+    public void ComingBackLaterRefreshesTheUserAndChecksTheVersion()
+    {
+        Club club = LoginToMap();
+        lock (State.Sync)
+        {
+            club.Coins = 777;
+            State.InstalledVersionStatus = "upgradeAvailable";
+        }
+
+        AwayFor(400);
+
+        Assert.True(Until(() => GameManager.instance.user.club.pCoinsBalance == 777));
+        Assert.True(Until(() => Dialog() != null && Dialog().StartsWith("Update available")));
+    }
+
+    [Fact]
+    public void ARefreshThatFailsTwiceSaysSoAndLogsOut()
+    {
+        State.SqsLifetime = TimeSpan.FromMinutes(14);
+        LoginToMap();
+        lock (State.Sync) State.Accounts.Single(a => a.Email == "coach@club.example").Password = "changed";
+
+        AwayFor(60);
+
+        Assert.True(Until(() => Dialog() != null));
+        Assert.StartsWith(RenneVo.Tools.LanguageManager.Get("fail_token_refresh"), Dialog());
+        Tap("NotificationPanel.CloseMain");
+        Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
+        Assert.False(File.Exists(Path.Combine(dataDir, "logo.pmb")));
+    }
+
+    [Fact]
+    public void TheTokensAreRefreshedBeforeTheQueueCredentialsExpire()
+    {
+        State.SqsLifetime = TimeSpan.FromMinutes(10);
+        LoginToMap();
+        string token = AuthManager.a0id;
+
+        Assert.True(Until(() => AuthManager.a0id != token, 10));
+    }
+
+    [Fact]
+    public void ADeprecatedVersionIsBlockedUntilUpdated()
+    {
+        State.InstalledVersionStatus = "deprecated";
+        Boot();
+
+        Assert.True(Until(() => Dialog() != null));
+        Assert.StartsWith("Update required", Dialog());
+        Tap("NotificationPanel.CloseMain");
+        Assert.True(Until(() => Dialog() != null));
+    }
+
+    [Fact]
+    public void AServerInMaintenanceIsReportedOnTheLandingPage()
+    {
+        BootToLogin();
+        lock (State.Sync) State.ModuleStatus["v6"] = "maintenance";
+        LoginWithEmail("coach@club.example", "secret123");
+
+        Assert.True(Until(() => Dialog() != null));
+        Assert.StartsWith("Maintenance", Dialog());
+        Assert.Equal("LandingPage", SceneName);
+    }
+
+    [Fact]
+    public void WithTheBackendStoppedTheSavedUserCanContinueOffline()
+    {
+        LoginToMap();
+        EngineLoop.Reset();
+        server.Stop();
+
+        Boot();
+        Assert.True(Until(() => Dialog() != null));
+        Assert.StartsWith(RenneVo.Tools.LanguageManager.Get("working_offline"), Dialog());
+        Tap("NotificationPanel.CloseMain");
+        Assert.True(Until(() => SceneName == "Map"));
+    }
 }

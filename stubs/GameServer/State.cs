@@ -133,6 +133,8 @@ namespace GameServer
         /// <summary>The latest front end version; null takes the installed one as the latest.</summary>
         public string LatestVersion;
         public TimeSpan CounterWindow;
+        /// <summary>How long the SQS credentials a sign-in hands out last (settable by tests).</summary>
+        public TimeSpan SqsLifetime = TimeSpan.FromHours(1);
         /// <summary>Where SQS queue URLs point (the server's own address).</summary>
         public string BaseUrl = "";
 
@@ -757,7 +759,7 @@ namespace GameServer
                 ["idToken"] = token, ["encPw"] = "", ["fbId"] = a.FacebookId,
                 ["sqsCredentials"] = new JObject
                 {
-                    ["expiration"] = Fmt(DateTime.Now.AddHours(1)), ["accessKeyId"] = "AKIA" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(),
+                    ["expiration"] = Fmt(DateTime.Now + SqsLifetime), ["accessKeyId"] = "AKIA" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(),
                     ["secretAccessKey"] = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N").Substring(0, 8), ["sessionToken"] = "sst-" + Guid.NewGuid().ToString("N"),
                     ["queueName"] = QueueName(Clubs[a.ClubId])
                 }

@@ -28,7 +28,9 @@ public static partial class SceneList
 
     static GameObject MasterSoundPrefab()
     {
-        var sound = Fill(Make<MasterSoundController>("MasterSoundController"));
+        var sound = Make<MasterSoundController>("MasterSoundController");
+        Set(sound, "clickSfx", new AudioClipHolder[1]);
+        Fill(sound);
         var music = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "MusicMixer" } };
         var sfx = new AudioMixerGroup { name = "Sfx", audioMixer = new AudioMixer { name = "SfxMixer" } };
         Get<AudioSource>(sound, "musicAudioSourceA").outputAudioMixerGroup = music;
