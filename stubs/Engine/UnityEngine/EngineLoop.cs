@@ -403,13 +403,17 @@ namespace UnityEngine
                 {
                     foreach (Component c in g.components.ToList()) if (g.live) Deactivate(c);
                 }
+                // Every OnDestroy runs before any component is gone, so each still finds its siblings.
                 foreach (GameObject g in all)
                 {
                     foreach (Component c in g.components.ToList())
                     {
                         if (g.live && c is Behaviour b && b.awoken && !c.destroyed) Message(c, "OnDestroy");
-                        Forget(c);
                     }
+                }
+                foreach (GameObject g in all)
+                {
+                    foreach (Component c in g.components.ToList()) Forget(c);
                 }
                 if (go.transform.parentValue != null) go.transform.parentValue.children.Remove(go.transform);
                 foreach (GameObject g in all)
@@ -591,6 +595,7 @@ namespace UnityEngine
             building = null;
             SceneManager.ResetEvents();
             PlayerPrefs.Reload();
+            Input.SetTouches();
             clock = Stopwatch.StartNew();
             lastFrameAt = 0;
             time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;

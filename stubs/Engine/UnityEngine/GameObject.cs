@@ -18,6 +18,7 @@ namespace UnityEngine
         /// <summary>Made for a serialized field: stands for an asset that isn't here.</summary>
         internal bool isPlaceholder;
         internal bool live;
+        readonly List<Type> requiring = new List<Type>();
 
         public string tag = "Untagged";
         public int layer;
@@ -72,13 +73,16 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
+            // Two classes may require each other: the one being added counts as present.
+            requiring.Add(type);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                 {
-                    if (req != null && Find(req) == null) AddComponent(SerializedFields.Concrete(req));
+                    if (req != null && Find(req) == null && !requiring.Exists(req.IsAssignableFrom)) AddComponent(SerializedFields.Concrete(req));
                 }
             }
+            requiring.Remove(type);
             var c = (Component)Activator.CreateInstance(type, true);
             components_Add(c);
             EngineLoop.ComponentAdded(c);

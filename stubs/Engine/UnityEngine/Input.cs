@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (no touch or mouse here; the device stand-in presses the back key), attributes.
+// Stand-in for the Unity engine: Input (no touch device or mouse here: the device stand-in presses the back key, tests set touches), attributes.
 using System;
 using System.Collections.Generic;
 
@@ -37,11 +37,20 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static int touchCount { get { return 0; } }
+        static Touch[] current = new Touch[0];
+
+        /// <summary>The touches now on the screen (tests; none by default). The mouse follows the first, as Unity simulates it.</summary>
+        public static void SetTouches(params Touch[] now) { current = now; }
+
+        public static int touchCount { get { return current.Length; } }
         public static bool touchSupported { get { return false; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Touch[] touches { get { return (Touch[])current.Clone(); } }
+        public static Touch GetTouch(int index)
+        {
+            if (index < 0 || index >= current.Length) throw new ArgumentException("Index out of bounds.");
+            return current[index];
+        }
+        public static Vector3 mousePosition { get { return current.Length > 0 ? (Vector3)current[0].position : Vector3.zero; } }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
