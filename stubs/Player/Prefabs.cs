@@ -14,6 +14,7 @@ public static partial class SceneList
         Add<RoundManager>(go);
         Add<NetworkCheck>(go);
         Add<AuthManager>(go);
+        Set(go.GetComponent<LeaguesManager>(), "leagueImages", Sprites("Bundesliga", "LaLiga", "Ligue1", "PremierLeague", "SerieA", "Eredivisie", "LigaPortugal", "EuropaLeague", "ChampionsLeague", "OtherLeague"));
         NotificationPanel panel = gm.notificationPnl;
         Fill(panel);
         foreach (string button in new[] { "main", "secondary", "third", "share" })
@@ -29,6 +30,7 @@ public static partial class SceneList
     static GameObject MasterSoundPrefab()
     {
         var sound = Fill(Make<MasterSoundController>("MasterSoundController"));
+        Set(sound, "clickSfx", new AudioClipHolder[1]);
         var music = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "MusicMixer" } };
         var sfx = new AudioMixerGroup { name = "Sfx", audioMixer = new AudioMixer { name = "SfxMixer" } };
         Get<AudioSource>(sound, "musicAudioSourceA").outputAudioMixerGroup = music;
@@ -66,12 +68,34 @@ public static partial class SceneList
 
     static GameObject IconResourcesPrefab()
     {
-        return Make<IconResources>("IconResources").gameObject;
+        var icons = Make<IconResources>("IconResources");
+        Set(icons, "positions", Sprites("Goalkeeper", "Defender", "Midfielder", "Forward", "NoPosition"));
+        foreach (string layer in new[] { "hair", "facialHair", "kits", "onlyKits" })
+        {
+            var textures = new Texture[layer == "hair" ? 6 : 4];
+            for (int i = 0; i < textures.Length; i++) textures[i] = new Texture2D(1, 1) { name = layer + i };
+            Set(icons, layer, textures);
+        }
+        return icons.gameObject;
+    }
+
+    /// <summary>Blank sprites named for what they picture.</summary>
+    static Sprite[] Sprites(params string[] names)
+    {
+        var sprites = new Sprite[names.Length];
+        for (int i = 0; i < names.Length; i++)
+        {
+            sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprites[i].name = names[i];
+        }
+        return sprites;
     }
 
     static GameObject UpgradePerksPrefab(string name)
     {
-        return Make<UpgradePerksController>(name).gameObject;
+        var perks = Fill(Make<UpgradePerksController>(name));
+        GO(perks, "backImg").SetActive(false);
+        return perks.gameObject;
     }
 
 }
