@@ -27,8 +27,22 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("GAME_BACKEND", server.BaseUrl);
         Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", server.BaseUrl);
-        EngineLoop.Reset();
+        Quit();
         SceneList.Register();
+    }
+
+    /// <summary>
+    /// Quits as the device does. The next Boot starts afresh, as a new process would: the game's static
+    /// events lose the handlers that the quit game's objects left on them.
+    /// </summary>
+    protected static void Quit()
+    {
+        EngineLoop.Reset();
+        foreach (FieldInfo f in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+        {
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+        }
     }
 
     public virtual void Dispose()
@@ -99,6 +113,8 @@ public abstract class GameTest : IDisposable
     protected Club LoginToMap(string email = "coach@club.example")
     {
         Club club = NewManager(email, "secret123");
+        // A returning manager's device has accepted the terms before.
+        new Serializer<bool>("YOUR_SERIALIZER_KEY").SaveSerialized(Path.Combine(dataDir, "terms.pmb"), true, true);
         BootToLogin();
         LoginWithEmail(email, "secret123");
         Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
