@@ -31,7 +31,7 @@ public class OrientationManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Forces a matching fixed orientation, then limits autorotation to the two orientations of
+	/// Forces a fixed orientation of the mode unless the screen is in one, then limits autorotation to the two orientations of
 	/// that mode and switches back to AutoRotation; the choice is persisted and onFlipped(true) is
 	/// called at once.
 	/// </summary>
@@ -40,12 +40,12 @@ public class OrientationManager : MonoBehaviour {
 
         //Generally match the current orinetation to the landscape state
         if (landscape) {
-            if (Screen.orientation != ScreenOrientation.LandscapeLeft || Screen.orientation != ScreenOrientation.LandscapeLeft || Screen.orientation != ScreenOrientation.LandscapeRight) {
+            if (Screen.orientation != ScreenOrientation.LandscapeLeft && Screen.orientation != ScreenOrientation.LandscapeRight) {
                 Debug.Log("Force Orientation Landscape");
                 Screen.orientation = ScreenOrientation.LandscapeLeft;
             }
         } else if (!landscape) {
-            if (Screen.orientation != ScreenOrientation.Portrait || Screen.orientation != ScreenOrientation.PortraitUpsideDown) {
+            if (Screen.orientation != ScreenOrientation.Portrait && Screen.orientation != ScreenOrientation.PortraitUpsideDown) {
                 Debug.Log("Force Orientation Portrait");
                 Screen.orientation = ScreenOrientation.Portrait;
             }

@@ -811,7 +811,7 @@ namespace GameServer
             return Auth(a, "password");
         }
 
-        /// <summary>Joins a Facebook id to the email account named by the credentials.</summary>
+        /// <summary>Joins a Facebook id to the email account named by the credentials; the club answers with its figures, as the profile shows them.</summary>
         public JObject Join(JObject j)
         {
             var a = Accounts.FirstOrDefault(x => x.Email != "" && string.Equals(x.Email, S(j, "email"), StringComparison.OrdinalIgnoreCase));
@@ -828,7 +828,7 @@ namespace GameServer
                 Accounts.Where(x => x.ClubId == other.Id).ToList().ForEach(x => x.FacebookId = "");
             }
             a.FacebookId = club.FacebookId = fbId;
-            return ClubJson(club, club, true);
+            return ClubJson(club, club, true, true);
         }
 
         List<JObject> NameErrors(string field, string value, Club self)
@@ -875,13 +875,14 @@ namespace GameServer
             return ClubJson(c, c, true);
         }
 
+        /// <summary>Changes the club's email; the club answers with its figures, as the profile shows them.</summary>
         public JObject UpdateEmail(Club c, JObject j)
         {
             string email = S(j, "email");
             if (!ValidEmail(email))
                 throw Bad(InvalidEmail, "invalid email address", "email");
             c.Email = email;
-            return ClubJson(c, c, true);
+            return ClubJson(c, c, true, true);
         }
 
         public JObject GetClub(Club caller, string id, string expand)

@@ -3,5 +3,10 @@ using UnityEngine;
 
 public static partial class SceneList
 {
-    static void About() { Common(); Fill(Make<AboutSceneController>("About")); }
+    static void About()
+    {
+        Common();
+        var canvas = Make<Canvas>("Canvas").gameObject;
+        Add<Navigation_StartShow>(Fill(Make<AboutSceneController>("About", canvas)).gameObject);
+    }
 }

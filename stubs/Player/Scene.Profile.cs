@@ -3,5 +3,13 @@ using UnityEngine;
 
 public static partial class SceneList
 {
-    static void Profile() { Common(); Fill(Make<ProfileController>("Profile")); }
+    static void Profile()
+    {
+        Common();
+        var canvas = Make<Canvas>("Canvas").gameObject;
+        var profile = Fill(Make<ProfileController>("Profile", canvas));
+        Add<Navigation_StartShow>(profile.gameObject);
+        Under(GO(profile, "emailGo"), profile, "email");
+        On(Get<TMPro.TMP_InputField>(profile, "email").onEndEdit, profile, "FinishedEditEmail");
+    }
 }
