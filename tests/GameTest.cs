@@ -27,8 +27,23 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("GAME_BACKEND", server.BaseUrl);
         Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", server.BaseUrl);
-        EngineLoop.Reset();
+        Quit();
+        Facebook.Unity.FB.LogOut();
         SceneList.Register();
+    }
+
+    /// <summary>
+    /// Quits as the device does. The next Boot starts afresh, as a new process would: the game's static
+    /// events lose the handlers that the quit game's objects left on them.
+    /// </summary>
+    protected static void Quit()
+    {
+        EngineLoop.Reset();
+        foreach (FieldInfo f in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+        {
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+        }
     }
 
     public virtual void Dispose()

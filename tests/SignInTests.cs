@@ -130,7 +130,7 @@ public class SignInTests : GameTest
     public void ASavedLoginSignsInAgainAfterARestart()
     {
         LoginToMap();
-        EngineLoop.Reset();
+        Quit();
 
         Boot();
         Assert.True(Until(() => SceneName == "Map"));
@@ -254,7 +254,7 @@ public class SignInTests : GameTest
     public void WithTheBackendStoppedTheSavedUserCanContinueOffline()
     {
         LoginToMap();
-        EngineLoop.Reset();
+        Quit();
         server.Stop();
 
         Boot();
