@@ -101,6 +101,9 @@ public abstract class GameTest : IDisposable
         Club club = NewManager(email, "secret123");
         BootToLogin();
         LoginWithEmail(email, "secret123");
+        // A device that has not seen the terms shows them first; accepting them opens the Map.
+        Assert.True(Until(() => Shows("termsAndCond")), "terms");
+        Tap("LandingPagePanels.ShowClubName");
         Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
         return club;
     }

@@ -14,6 +14,8 @@ public static partial class SceneList
         Add<RoundManager>(go);
         Add<NetworkCheck>(go);
         Add<AuthManager>(go);
+        // League badges by LeaguesManager's order of league ids, then a fallback.
+        Set(go.GetComponent<LeaguesManager>(), "leagueImages", new Sprite[10]);
         NotificationPanel panel = gm.notificationPnl;
         Fill(panel);
         foreach (string button in new[] { "main", "secondary", "third", "share" })
@@ -28,7 +30,9 @@ public static partial class SceneList
 
     static GameObject MasterSoundPrefab()
     {
-        var sound = Fill(Make<MasterSoundController>("MasterSoundController"));
+        var sound = Make<MasterSoundController>("MasterSoundController");
+        Set(sound, "clickSfx", new AudioClipHolder[1]);
+        Fill(sound);
         var music = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "MusicMixer" } };
         var sfx = new AudioMixerGroup { name = "Sfx", audioMixer = new AudioMixer { name = "SfxMixer" } };
         Get<AudioSource>(sound, "musicAudioSourceA").outputAudioMixerGroup = music;
@@ -66,7 +70,14 @@ public static partial class SceneList
 
     static GameObject IconResourcesPrefab()
     {
-        return Make<IconResources>("IconResources").gameObject;
+        // Portrait layers by the backend's hairType, facialHairType and kitType; positions G, D, M, F and a fallback.
+        var icons = Make<IconResources>("IconResources");
+        Set(icons, "hair", new Texture[6]);
+        Set(icons, "facialHair", new Texture[4]);
+        Set(icons, "kits", new Texture[4]);
+        Set(icons, "onlyKits", new Texture[4]);
+        Set(icons, "positions", new Sprite[5]);
+        return icons.gameObject;
     }
 
     static GameObject UpgradePerksPrefab(string name)

@@ -155,15 +155,22 @@ namespace UnityEngine
             return target;
         }
 
+        /// <summary>Scene list: builds a prefab asset (outside the scene, no lifecycle) that serialized fields refer to; Instantiate clones it.</summary>
+        public static T Asset<T>(Func<T> builder) where T : Object
+        {
+            var previous = BeginBuild(true);
+            T asset = builder();
+            EndBuild(previous, true);
+            return asset;
+        }
+
         public static Object LoadPrefab(string path)
         {
             Object cached;
             if (prefabCache.TryGetValue(path, out cached)) return cached;
             Func<Object> builder;
             if (!Prefabs.TryGetValue(path, out builder)) return null;
-            var previous = BeginBuild(true);
-            Object asset = builder();
-            EndBuild(previous, true);
+            Object asset = Asset(builder);
             if (asset is ScriptableObject) SerializedFields.FillFields(asset, 0);
             prefabCache[path] = asset;
             return asset;
@@ -403,17 +410,18 @@ namespace UnityEngine
                 {
                     foreach (Component c in g.components.ToList()) if (g.live) Deactivate(c);
                 }
+                // Every OnDestroy runs before any of them is gone, so each still finds the others.
                 foreach (GameObject g in all)
                 {
                     foreach (Component c in g.components.ToList())
                     {
                         if (g.live && c is Behaviour b && b.awoken && !c.destroyed) Message(c, "OnDestroy");
-                        Forget(c);
                     }
                 }
                 if (go.transform.parentValue != null) go.transform.parentValue.children.Remove(go.transform);
                 foreach (GameObject g in all)
                 {
+                    foreach (Component c in g.components.ToList()) Forget(c);
                     g.destroyed = true;
                     objects.Remove(g);
                 }

@@ -73,6 +73,8 @@ namespace UnityEngine
                 object value = f.GetValue(target);
                 if (value == null)
                 {
+                    // An Inspector cannot set a hidden field, so an object reference there stays None.
+                    if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector))) continue;
                     value = Make(f.FieldType, f.Name, owner, depth);
                     if (value != null) f.SetValue(target, value);
                 }
