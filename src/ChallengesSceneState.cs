@@ -82,7 +82,7 @@ public class ChallengesSceneState : MonoBehaviour
 		var currentNavItem = GameManager.navigation.current;
 		// When this scene is being reloaded from navigation history, the saved state is replayed
 		// through GoBack instead of opening the default list.
-		if(currentNavItem.scene == SolmebexScenes.Challenges && currentNavItem.beingLoaded)
+		if(currentNavItem != null && currentNavItem.scene == SolmebexScenes.Challenges && currentNavItem.beingLoaded)
 		{
 			GoBack(GameManager.navigation.current.state, null);
 		}
