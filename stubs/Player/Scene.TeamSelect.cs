@@ -38,7 +38,7 @@ public static partial class SceneList
         // The slot prefab, kept out of the scene under an inactive holder.
         var marker = Add<PlayerPlaceholder>(Obj("PlayerMarker", Obj("Prefabs", go, false)));
         None(Fill(Add<Canvas>(marker.gameObject)), "worldCamera");
-        None(Fill(marker), "position");
+        Fill(marker);
         foreach (string field in new[] { "playerMarkerPortrait", "playerMarkerLandscape" })
         {
             None(view, field);
