@@ -322,20 +322,22 @@ public class ChallengeTests : GameTest
     }
 
     [Fact]
-    public void FacebookInvitesAnswerNoFriendsWithTheStandIn()
+    public void InvitingFacebookFriendsGivesAFreeChallenge()
     {
         Club me = LoginToMap();
         Open(true);
+        FB.PickedFriends = new[] { "501", "502", "503" };
         Tap("ChallengesController.SendFacebookInvites");
         JoinFacebook(me);
 
-        Assert.True(Until(Loaded));
-        Assert.Null(Dialog());
+        Assert.True(Until(() => Dialog() != null && Dialog().StartsWith(RenneVo.Tools.LanguageManager.Get("fb_invites_sent"))));
+        Assert.Contains(RenneVo.Tools.LanguageManager.Format("invite_gain_chall_singular", 1), Dialog());
         lock (State.Sync)
         {
-            Assert.Empty(me.Invited);
-            Assert.Equal(3, me.Challenges);
+            Assert.Equal(new[] { "501", "502", "503" }, me.Invited.OrderBy(i => i));
+            Assert.Equal(1, me.FreeChallenges);
         }
+        Assert.Equal(1, GameManager.instance.user.club.incentivizedInvites.freeChallengesThisRound);
     }
 
     [Fact]

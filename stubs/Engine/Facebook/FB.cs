@@ -110,11 +110,15 @@ namespace Facebook.Unity
             EngineLoop.NextFrame(() => callback(result));
         }
 
-        /// <summary>Answers the ids it was given, or none.</summary>
+        /// <summary>The friends a test's own call picks in the next request dialog (none unless set).</summary>
+        public static string[] PickedFriends = new string[0];
+
+        /// <summary>Answers the ids it was given (or, with none, those picked in the dialog), or none.</summary>
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            string[] ids = (to ?? new string[0]).ToArray();
+            string[] ids = (to ?? PickedFriends).ToArray();
+            PickedFriends = new string[0];
             var result = new Result { RequestID = Guid.NewGuid().ToString("N"), To = ids };
             result.RawResult = Newtonsoft.Json.JsonConvert.SerializeObject(new { request = result.RequestID, to = ids });
             EngineLoop.NextFrame(() => { if (callback != null) callback(result); });

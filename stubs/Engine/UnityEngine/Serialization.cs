@@ -229,12 +229,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A value of the wrong type for its field is skipped, as Unity skips it; only bad text throws.</summary>
         internal static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
         {
             ContractResolver = new UnityContract(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             NullValueHandling = NullValueHandling.Ignore,
             MissingMemberHandling = MissingMemberHandling.Ignore,
+            Error = (sender, e) => { if (e.ErrorContext.Member != null) e.ErrorContext.Handled = true; },
         };
     }
 
@@ -254,7 +256,7 @@ namespace UnityEngine
         {
             try
             {
-                return JsonConvert.DeserializeObject(json, type, SerializedFields.JsonSettings);
+                return Newtonsoft.Json.Linq.JToken.Parse(json).ToObject(type, JsonSerializer.Create(SerializedFields.JsonSettings));
             }
             catch (JsonException e)
             {
@@ -266,7 +268,7 @@ namespace UnityEngine
         {
             try
             {
-                JsonConvert.PopulateObject(json, objectToOverwrite, SerializedFields.JsonSettings);
+                JsonSerializer.Create(SerializedFields.JsonSettings).Populate(Newtonsoft.Json.Linq.JToken.Parse(json).CreateReader(), objectToOverwrite);
             }
             catch (JsonException e)
             {
