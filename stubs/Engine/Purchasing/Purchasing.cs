@@ -87,7 +87,7 @@ namespace UnityEngine.Purchasing
         {
             string storeId;
             if (storeIDs == null || !storeIDs.TryGetValue(GooglePlay.Name, out storeId)) storeId = id;
-            decimal price = 0.99m + Math.Abs(id.GetHashCode() % 5);
+            decimal price = 0.99m + id.Sum(c => c) % 5;
             products.all.Add(new Product
             {
                 definition = new ProductDefinition { id = id, storeSpecificId = storeId, type = type },

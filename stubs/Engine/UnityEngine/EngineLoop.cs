@@ -577,7 +577,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (Component c in LiveComponents(true).ToList()) if (c is MonoBehaviour) Message(c, "OnApplicationQuit");
-            foreach (GameObject root in Roots().ToList()) DestroyNow(root);
+            // Latest first, so what was made on the managers goes before them, its OnDestroy still seeing them.
+            foreach (GameObject root in Roots().Reverse().ToList()) DestroyNow(root);
             objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();

@@ -11,6 +11,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
+        readonly List<Type> requiring = new List<Type>();
         internal bool activeSelfValue = true;
         internal bool keepOnLoad;
         /// <summary>An asset (prefab or its parts): never live, no lifecycle.</summary>
@@ -72,13 +73,16 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
+            // Types that require each other are each added once.
+            requiring.Add(type);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                 {
-                    if (req != null && Find(req) == null) AddComponent(SerializedFields.Concrete(req));
+                    if (req != null && Find(req) == null && !requiring.Contains(req)) AddComponent(SerializedFields.Concrete(req));
                 }
             }
+            requiring.Remove(type);
             var c = (Component)Activator.CreateInstance(type, true);
             components_Add(c);
             EngineLoop.ComponentAdded(c);
