@@ -95,12 +95,17 @@ public abstract class GameTest : IDisposable
         Tap("LandingPageController.LoginClicked");
     }
 
-    /// <summary>Boots and logs in a new manager whose setup is finished, ending on the Map.</summary>
-    protected Club LoginToMap(string email = "coach@club.example")
+    /// <summary>Boots and logs in a new manager whose setup is finished (and its backend state set up as asked), ending on the Map.</summary>
+    protected Club LoginToMap(string email = "coach@club.example", Action<Club> setup = null)
     {
         Club club = NewManager(email, "secret123");
+        if (setup != null)
+            lock (State.Sync) setup(club);
         BootToLogin();
         LoginWithEmail(email, "secret123");
+        // A fresh device has no terms.pmb: the terms panel shows first and accepting it opens the Map.
+        Assert.True(Until(() => Shows("termsAndCond")), "terms");
+        Tap("LandingPagePanels.ShowClubName");
         Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
         return club;
     }

@@ -29,6 +29,7 @@ public static partial class SceneList
     static GameObject MasterSoundPrefab()
     {
         var sound = Fill(Make<MasterSoundController>("MasterSoundController"));
+        Set(sound, "clickSfx", new AudioClipHolder[1]);
         var music = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "MusicMixer" } };
         var sfx = new AudioMixerGroup { name = "Sfx", audioMixer = new AudioMixer { name = "SfxMixer" } };
         Get<AudioSource>(sound, "musicAudioSourceA").outputAudioMixerGroup = music;
@@ -47,7 +48,20 @@ public static partial class SceneList
     {
         var canvas = Make<Canvas>("ProfileBarCanvas");
         Make<ProfileBar>("ProfileBar", canvas.gameObject);
+        NotificationListing(canvas.gameObject);
         return canvas.gameObject;
+    }
+
+    /// <summary>The SQS notifications list, its toggle button and its row prefab (tagged, as ClearAllNotifications finds rows).</summary>
+    static void NotificationListing(GameObject parent)
+    {
+        var item = Fill(Make<NotificationItem>("NotificationItem"));
+        item.tag = "Notification";
+        On(Add<Button>(item.gameObject).onClick, item, "OnClick");
+        var list = Make<NotificationListingManager>("NotificationListing", parent);
+        Set(list, "notificationItemGO", item.gameObject);
+        Add<Animator>(Fill(list).gameObject);
+        On(Add<Button>(GO(list, "button")).onClick, list, "Toggle");
     }
 
     static GameObject HelpAndTutorialPrefab()

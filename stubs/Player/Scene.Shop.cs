@@ -3,5 +3,11 @@ using UnityEngine;
 
 public static partial class SceneList
 {
-    static void Shop() { Common(); Fill(Make<ShopSceneController>("Shop")); }
+    /// <summary>The rows come from shopItemGO, whose clones take ShopItem as the asset holds it.</summary>
+    static void Shop()
+    {
+        Common();
+        var shop = Fill(Make<ShopSceneController>("Shop"));
+        Add<Purchaser>(shop.gameObject);
+    }
 }
