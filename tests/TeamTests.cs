@@ -288,7 +288,7 @@ public class TeamTests : GameTest
 
         Tap("FormationsUI.Toggle");
         Option(next).GetComponent<Toggle>().OnPointerClick(null);
-        Assert.True(Until(() => Field<Text>(Find<FormationsUI>(), "buttonTxt").text == next.ToDescription() && !Loading && !Shows("content")));
+        Assert.True(Until(() => Field<Text>(Find<FormationsUI>(), "buttonTxt").text == next.ToDescription() && !Loading && !Field<GameObject>(Find<FormationsUI>(), "content").activeSelf));
         Assert.Equal(PFormation.FormationToId(next), club.Team.FormationId);
         foreach (int pos in Enumerable.Range(1, 11))
         {

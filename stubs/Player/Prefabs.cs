@@ -51,7 +51,20 @@ public static partial class SceneList
     {
         var canvas = Make<Canvas>("ProfileBarCanvas");
         Make<ProfileBar>("ProfileBar", canvas.gameObject);
+        NotificationListing(canvas.gameObject);
         return canvas.gameObject;
+    }
+
+    /// <summary>The SQS notifications list, its toggle button and its row prefab (tagged, as ClearAllNotifications finds rows).</summary>
+    static void NotificationListing(GameObject parent)
+    {
+        var item = Fill(Make<NotificationItem>("NotificationItem"));
+        item.tag = "Notification";
+        On(Add<Button>(item.gameObject).onClick, item, "OnClick");
+        var list = Make<NotificationListingManager>("NotificationListing", parent);
+        Set(list, "notificationItemGO", item.gameObject);
+        Add<Animator>(Fill(list).gameObject);
+        On(Add<Button>(GO(list, "button")).onClick, list, "Toggle");
     }
 
     /// <summary>A help screen for each screen the help job visits, and a two-step tutorial for the screens after the Map.</summary>

@@ -11,6 +11,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
+        readonly List<Type> requiring = new List<Type>();
         internal bool activeSelfValue = true;
         internal bool keepOnLoad;
         /// <summary>An asset (prefab or its parts): never live, no lifecycle.</summary>
@@ -18,7 +19,6 @@ namespace UnityEngine
         /// <summary>Made for a serialized field: stands for an asset that isn't here.</summary>
         internal bool isPlaceholder;
         internal bool live;
-        readonly List<Type> requiring = new List<Type>();
 
         public string tag = "Untagged";
         public int layer;
