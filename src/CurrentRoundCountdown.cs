@@ -71,8 +71,9 @@ public class CurrentRoundCountdown : MonoBehaviour
     private void Update()
     {
         TimeSpan timeSpan = endTime.Subtract(DateTime.Now);
-        // Days are not zero-padded, e.g. 1 day 2 hours gives "1d 02h 00m 05s"; past the end, all
-        // the fields go negative.
+        // Days are not zero-padded, e.g. 1 day 2 hours gives "1d 02h 00m 05s"; past the end the
+        // round shows as ended.
+        if (timeSpan < TimeSpan.Zero) { value.text = LanguageManager.Get("round_ended"); enabled = false; return; }
         value.text = string.Format("{0}d {1:00}h {2:00}m {3:00}s", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
     }
 

@@ -95,12 +95,15 @@ public abstract class GameTest : IDisposable
         Tap("LandingPageController.LoginClicked");
     }
 
-    /// <summary>Boots and logs in a new manager whose setup is finished, ending on the Map.</summary>
-    protected Club LoginToMap(string email = "coach@club.example")
+    /// <summary>Boots and logs in a new manager whose setup is finished (and whom setup may change first), accepting the terms on this new device, ending on the Map.</summary>
+    protected Club LoginToMap(string email = "coach@club.example", Action<Club> setup = null)
     {
         Club club = NewManager(email, "secret123");
+        lock (State.Sync) setup?.Invoke(club);
         BootToLogin();
         LoginWithEmail(email, "secret123");
+        Assert.True(Until(() => Shows("termsAndCond")), "terms");
+        Tap("LandingPagePanels.ShowClubName");
         Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
         return club;
     }

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Device
@@ -89,12 +90,14 @@ public static class Device
         string method;
         Split(parts[0], out c, out method);
         bool hasArg = parts.Length > 1;
+        // A pointer handler (as an EventTrigger calls it) gets the event's data.
+        Func<MethodInfo, bool> pointer = x => !hasArg && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsAssignableFrom(typeof(PointerEventData));
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .Where(x => x.Name == method && x.GetParameters().Length == (hasArg ? 1 : 0))
-            .OrderBy(x => hasArg && x.GetParameters()[0].ParameterType != typeof(string) ? 1 : 0)
+            .Where(x => x.Name == method && (x.GetParameters().Length == (hasArg ? 1 : 0) || pointer(x)))
+            .OrderBy(x => (hasArg && x.GetParameters()[0].ParameterType != typeof(string)) || pointer(x) ? 1 : 0)
             .FirstOrDefault();
         if (m == null) throw new ArgumentException("No public " + method + " on " + c.GetType().Name);
-        object[] args = hasArg ? new[] { Convert(parts[1], m.GetParameters()[0].ParameterType) } : null;
+        object[] args = hasArg ? new[] { Convert(parts[1], m.GetParameters()[0].ParameterType) } : pointer(m) ? new object[] { new PointerEventData(EventSystem.current) } : null;
         m.Invoke(c, args);
     }
 
@@ -159,6 +162,7 @@ public static class Device
         if (c is InputField input) return Quote(input.text);
         if (c is Toggle toggle) return toggle.isOn ? "on" : "off";
         if (c is Slider slider) return slider.value.ToString(CultureInfo.InvariantCulture);
+        if (c is SpriteRenderer sprite && sprite.sprite != null) return sprite.sprite.name;
         return null;
     }
 

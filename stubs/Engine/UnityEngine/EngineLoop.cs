@@ -161,11 +161,18 @@ namespace UnityEngine
             if (prefabCache.TryGetValue(path, out cached)) return cached;
             Func<Object> builder;
             if (!Prefabs.TryGetValue(path, out builder)) return null;
-            var previous = BeginBuild(true);
-            Object asset = builder();
-            EndBuild(previous, true);
+            Object asset = Asset(builder);
             if (asset is ScriptableObject) SerializedFields.FillFields(asset, 0);
             prefabCache[path] = asset;
+            return asset;
+        }
+
+        /// <summary>Scene list: builds an asset (a prefab a scene or prefab refers to), its serialized fields filled, outside any scene.</summary>
+        public static T Asset<T>(Func<T> builder) where T : Object
+        {
+            var previous = BeginBuild(true);
+            T asset = builder();
+            EndBuild(previous, true);
             return asset;
         }
 
@@ -577,7 +584,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (Component c in LiveComponents(true).ToList()) if (c is MonoBehaviour) Message(c, "OnApplicationQuit");
-            foreach (GameObject root in Roots().ToList()) DestroyNow(root);
+            // The scene goes first, then what was kept across loads, as at a scene unload.
+            foreach (GameObject root in Roots().OrderBy(r => r.keepOnLoad).ToList()) DestroyNow(root);
             objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();
@@ -590,6 +598,7 @@ namespace UnityEngine
             pendingScene = null;
             building = null;
             SceneManager.ResetEvents();
+            Input.Reset();
             PlayerPrefs.Reload();
             clock = Stopwatch.StartNew();
             lastFrameAt = 0;

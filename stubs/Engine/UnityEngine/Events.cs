@@ -46,7 +46,9 @@ namespace UnityEngine.Events
             {
                 if (call.target == null) continue;
                 object arg = call.hasArgument ? call.stringArgument : (args.Length > 0 ? args[0] : null);
-                MethodInfo m = EngineLoop.FindMessage(call.target.GetType(), call.methodName, arg);
+                // A fixed argument is converted to the method's parameter, whatever its type.
+                MethodInfo m = call.hasArgument ? Array.Find(call.target.GetType().GetMethods(), x => x.Name == call.methodName && x.GetParameters().Length == 1)
+                    : EngineLoop.FindMessage(call.target.GetType(), call.methodName, arg);
                 if (m == null) { Debug.LogError("Missing method " + call.methodName + " on " + call.target); continue; }
                 if (m.GetParameters().Length == 1 && call.hasArgument && m.GetParameters()[0].ParameterType != typeof(string))
                 {

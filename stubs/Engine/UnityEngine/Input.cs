@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (no touch or mouse here; the device stand-in presses the back key), attributes.
+// Stand-in for the Unity engine: Input (no touch or mouse here unless a test sets them; the device stand-in presses the back key), attributes.
 using System;
 using System.Collections.Generic;
 
@@ -37,12 +37,22 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static int touchCount { get { return 0; } }
-        public static bool touchSupported { get { return false; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+        /// <summary>Stand-in switches for tests (none of them is set by the device stand-in): a touch screen, fingers, a pointer, a wheel.</summary>
+        public static bool touchSupported { get; set; }
+        public static Touch[] touches { get { return fingers.ToArray(); } set { fingers = new List<Touch>(value); } }
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+        static List<Touch> fingers = new List<Touch>();
+        public static int touchCount { get { return fingers.Count; } }
+        public static Touch GetTouch(int index) { if (index >= fingers.Count) throw new ArgumentException("Index out of bounds."); return fingers[index]; }
+
+        internal static void Reset()
+        {
+            touchSupported = false;
+            fingers.Clear();
+            mousePosition = Vector3.zero;
+            mouseScrollDelta = Vector2.zero;
+        }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

@@ -165,6 +165,8 @@ namespace UnityEngine
         public string trigger;
         public float length;
         public string[] methods;
+        public bool inTurn;
+        public int turn;
     }
 
     public struct AnimatorStateInfo
@@ -189,16 +191,23 @@ namespace UnityEngine
             m_ClipEvents.Add(new ClipEvents { trigger = trigger, length = length, methods = methods });
         }
 
+        /// <summary>Scene list: a trigger that moves the state machine through clips in turn (open, then close, ...); each calls its one method.</summary>
+        public void AddClipStates(string trigger, float length, params string[] methodPerState)
+        {
+            m_ClipEvents.Add(new ClipEvents { trigger = trigger, length = length, methods = methodPerState, inTurn = true });
+        }
+
         void OnEnable() { Play(string.Empty); }
 
         void Play(string trigger)
         {
             foreach (ClipEvents clip in m_ClipEvents.Where(c => (c.trigger ?? string.Empty) == trigger))
             {
+                string[] methods = clip.inTurn ? new[] { clip.methods[clip.turn++ % clip.methods.Length] } : clip.methods;
                 EngineLoop.After(clip.length, () =>
                 {
                     if (this == null || !isActiveAndEnabled) return;
-                    foreach (string method in clip.methods) gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+                    foreach (string method in methods) gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
                 });
             }
         }

@@ -202,7 +202,9 @@ namespace UnityEngine
                 return copy;
             }
             if (t.IsValueType) return value;
-            object instance = Activator.CreateInstance(t, true);
+            // As Unity's serializer, a class without a parameterless constructor is made without one.
+            object instance = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(value, instance, map);
             return instance;
         }
