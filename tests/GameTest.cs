@@ -27,6 +27,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("GAME_BACKEND", server.BaseUrl);
         Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", server.BaseUrl);
+        Environment.SetEnvironmentVariable("FB_USER_ID", null);
         Quit();
         Facebook.Unity.FB.LogOut();
         SceneList.Register();

@@ -247,11 +247,11 @@ public class TeamTests : GameTest
         Touch(target.transform.position);
         source.OnDrag();
         source.OnEndDrag();
-        Input.SetTouches();
+        Input.touches = new Touch[0];
         target.position.transform.position = Vector3.zero;
     }
 
-    static void Touch(Vector3 world) { Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(world) }); }
+    static void Touch(Vector3 world) { Input.touches = new[] { new Touch { position = Camera.main.WorldToScreenPoint(world) } }; }
 
     [Fact]
     public void DraggingSwapsStartersSubstitutesFromTheBenchAndWithoutSubstitutionsOffersThePhysio()

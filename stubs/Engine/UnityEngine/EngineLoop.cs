@@ -585,8 +585,9 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (Component c in LiveComponents(true).ToList()) if (c is MonoBehaviour) Message(c, "OnApplicationQuit");
-            // Latest first, so what was made on the managers goes before them, its OnDestroy still seeing them.
-            foreach (GameObject root in Roots().Reverse().ToList()) DestroyNow(root);
+            // The scene goes before what was kept across loads, each latest first, so what was made on
+            // the managers goes before them, its OnDestroy still seeing them.
+            foreach (GameObject root in Roots().Reverse().OrderBy(r => r.keepOnLoad).ToList()) DestroyNow(root);
             objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();
@@ -599,8 +600,8 @@ namespace UnityEngine
             pendingScene = null;
             building = null;
             SceneManager.ResetEvents();
+            Input.Reset();
             PlayerPrefs.Reload();
-            Input.SetTouches();
             clock = Stopwatch.StartNew();
             lastFrameAt = 0;
             time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (no touch device or mouse here: the device stand-in presses the back key, tests set touches), attributes.
+// Stand-in for the Unity engine: Input (no touch or mouse here unless a test sets them; the device stand-in presses the back key), attributes.
 using System;
 using System.Collections.Generic;
 
@@ -37,21 +37,23 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        static Touch[] current = new Touch[0];
+        /// <summary>Stand-in switches for tests (none of them is set by the device stand-in): a touch screen, fingers, a pointer (following the first finger unless set), a wheel.</summary>
+        public static bool touchSupported { get; set; }
+        public static Touch[] touches { get { return fingers.ToArray(); } set { fingers = new List<Touch>(value); } }
+        public static Vector3 mousePosition { get { return mouse ?? (fingers.Count > 0 ? (Vector3)fingers[0].position : Vector3.zero); } set { mouse = value; } }
+        public static Vector2 mouseScrollDelta { get; set; }
+        static List<Touch> fingers = new List<Touch>();
+        static Vector3? mouse;
+        public static int touchCount { get { return fingers.Count; } }
+        public static Touch GetTouch(int index) { if (index >= fingers.Count) throw new ArgumentException("Index out of bounds."); return fingers[index]; }
 
-        /// <summary>The touches now on the screen (tests; none by default). The mouse follows the first, as Unity simulates it.</summary>
-        public static void SetTouches(params Touch[] now) { current = now; }
-
-        public static int touchCount { get { return current.Length; } }
-        public static bool touchSupported { get { return false; } }
-        public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-        public static Touch GetTouch(int index)
+        internal static void Reset()
         {
-            if (index < 0 || index >= current.Length) throw new ArgumentException("Index out of bounds.");
-            return current[index];
+            touchSupported = false;
+            fingers.Clear();
+            mouse = null;
+            mouseScrollDelta = Vector2.zero;
         }
-        public static Vector3 mousePosition { get { return current.Length > 0 ? (Vector3)current[0].position : Vector3.zero; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
