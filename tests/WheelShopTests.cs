@@ -87,14 +87,14 @@ public class WheelShopTests : GameTest
         Tap("WheelMiniGameController.BuySpinsA");
 
         Assert.True(DialogIs("Thank you!: Your spins have been added. Good luck!"));
-        lock (State.Sync) Assert.Equal((5, 6), (club.Coins, club.Spins));
-        Assert.Equal("6", Field<UnityEngine.UI.Text>(Find<WheelMiniGameController>(), "spinCount").text);
+        lock (State.Sync) Assert.Equal((5, 5), (club.Coins, club.Spins));
+        Assert.Equal("5", Field<UnityEngine.UI.Text>(Find<WheelMiniGameController>(), "spinCount").text);
 
         Tap("NotificationPanel.CloseMain");
         Tap("WheelMiniGameController.BuySpinsB");
         Assert.True(DialogIs("Not enough coins: You don't have enough coins to buy spins. Get more coins in the shop."));
         Open("NotificationPanel.CloseMain", "Shop");
-        lock (State.Sync) Assert.Equal((5, 6), (club.Coins, club.Spins));
+        lock (State.Sync) Assert.Equal((5, 5), (club.Coins, club.Spins));
     }
 
     static List<ShopItem> OpenShop()

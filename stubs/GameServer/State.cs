@@ -1286,7 +1286,7 @@ namespace GameServer
             return new JObject { ["pClubId"] = c.Id, ["pFinancialBalance"] = c.Money, ["pCoinsBalance"] = c.Coins, ["remainingWheelSpins"] = c.Spins, ["wheelSpinResult"] = item["number"] };
         }
 
-        /// <summary>spinsToAdd 1 turns a free (advert) spin into a spin; the other values are the coin packs of seed.json.</summary>
+        /// <summary>spinsToAdd 1 turns a free (advert) spin into a spin; the other values are the coin packs of seed.json, adding that many spins.</summary>
         public JObject AddSpins(Club c, JObject j)
         {
             int add = I(j, "spinsToAdd", 0);
@@ -1302,7 +1302,7 @@ namespace GameServer
             if (c.Coins < (int)pack["coins"])
                 throw Bad(NoCoins, "Not enough coins");
             c.Coins -= (int)pack["coins"];
-            c.Spins += (int)pack["spins"];
+            c.Spins += add;
             return ClubJson(c, c, true);
         }
 
