@@ -14,18 +14,6 @@ using Xunit;
 /// <summary>Challenges and winnings, entered from the Map through GameManager.LoadChallenges.</summary>
 public class ChallengeTests : GameTest
 {
-    public ChallengeTests() { FB.LogOut(); }
-
-    public override void Dispose()
-    {
-        FB.LogOut();
-        StandInAd.FailLoads = false;
-        base.Dispose();
-        // The previous list leaves this static event only while GameManager exists, and quitting
-        // destroys GameManager first; the next run in this process starts without the old handler.
-        typeof(ChallengesResultsFooter).GetField("onWinningClicked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-    }
-
     Club Rival(string name = "Rival Rovers") { return NewManager(name.Split(' ')[0].ToLower() + "@club.example", "secret123", name); }
 
     /// <summary>A finished challenge of the previous round that the challenger won (the clubs' teams swapped if need be).</summary>

@@ -30,17 +30,20 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_ID", null);
         Quit();
         Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.PickedFriends = new string[0];
+        GoogleMobileAds.Api.StandInAd.FailLoads = false;
+        UnityEngine.Purchasing.StoreStandIn.Paid = false;
         SceneList.Register();
     }
 
     /// <summary>
-    /// Quits as the device does. The next Boot starts afresh, as a new process would: the game's static
-    /// events lose the handlers that the quit game's objects left on them.
+    /// Quits as the device does. The next Boot starts afresh, as a new process would: the static events
+    /// of the game and of the SDK stand-ins lose the handlers that the quit game's objects left on them.
     /// </summary>
     protected static void Quit()
     {
         EngineLoop.Reset();
-        foreach (FieldInfo f in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+        foreach (FieldInfo f in new[] { typeof(GameManager).Assembly, typeof(EngineLoop).Assembly }.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters)
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
         {
             if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);

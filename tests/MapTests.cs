@@ -65,7 +65,7 @@ public class MapTests : GameTest
         float fitted = Camera.main.orthographicSize;
 
         Input.touches = new[] { new Touch { position = new Vector2(540, 960) } };
-        At(Building.Scouting).mapMarker.SendMessage("OnMouseDown");
+        At(Building.Scouting).mapMarker.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.RequireReceiver);
         Input.touches = new Touch[0];
         Assert.True(Until(() => Find<MapPerksUI>() != null && Camera.main.orthographicSize == 3f && At(Building.Physio).spriteRenderer.color.a == 0.25f));
         MapPerksUI panel = Find<MapPerksUI>();

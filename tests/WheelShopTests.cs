@@ -14,12 +14,6 @@ public class WheelShopTests : GameTest
 {
     public WheelShopTests() { FirebaseAnalytics.Logged.Clear(); }
 
-    public override void Dispose()
-    {
-        StoreStandIn.Paid = false;
-        base.Dispose();
-    }
-
     /// <summary>Taps, then waits for the scene (and, when settled, for its loading to close).</summary>
     static void Open(string tap, string scene, bool settled = true)
     {

@@ -24,17 +24,14 @@ namespace TMPro
         [SerializeField] protected string m_text = string.Empty;
         public float fontSize = 36f;
         public TextAlignmentOptions alignment;
-        public bool richText = true;
-        public bool enableWordWrapping = true;
 
         public virtual string text { get { return m_text; } set { m_text = value ?? string.Empty; } }
         public float preferredWidth { get { return m_text.Length * fontSize * 0.5f; } }
         public float preferredHeight { get { return fontSize * 1.2f; } }
 
         public TMP_TextInfo textInfo { get { return new TMP_TextInfo(); } }
-
         public void SetText(string value) { text = value; }
-        public void ForceMeshUpdate() { }
+
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -58,7 +55,6 @@ namespace TMPro
         public TMP_Text textComponent;
         [NonSerialized] public Graphic placeholder;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();

@@ -23,7 +23,6 @@ namespace UnityEngine
             public readonly List<Component> added = new List<Component>();
         }
 
-        class InvokeEntry { public MonoBehaviour target; public string method; public float at; public float repeat; }
         class Timer { public float at; public Action action; }
 
         public const float FrameSeconds = 1f / 60f;
@@ -31,7 +30,6 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly ConcurrentQueue<Action> nextFrame = new ConcurrentQueue<Action>();
@@ -43,10 +41,10 @@ namespace UnityEngine
 
         /// <summary>The scene list: scene names in build order, with their builders.</summary>
         public static readonly List<KeyValuePair<string, Action>> Scenes = new List<KeyValuePair<string, Action>>();
-        /// <summary>Resources prefabs (and ScriptableObjects) by path, with their builders.</summary>
+        /// <summary>Resources prefabs by path, with their builders.</summary>
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>();
 
-        internal static float time, deltaTime, unscaledTime, unscaledDeltaTime, timeScale = 1f, levelLoadTime;
+        internal static float time, deltaTime, unscaledTime, unscaledDeltaTime, timeScale = 1f;
         internal static int frameCount;
         internal static float Realtime { get { return (float)clock.Elapsed.TotalSeconds; } }
 
@@ -171,7 +169,6 @@ namespace UnityEngine
             Func<Object> builder;
             if (!Prefabs.TryGetValue(path, out builder)) return null;
             Object asset = Asset(builder);
-            if (asset is ScriptableObject) SerializedFields.FillFields(asset, 0);
             prefabCache[path] = asset;
             return asset;
         }
@@ -367,19 +364,9 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner && match(c)).ToList()) Finish(co);
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, at = time + delay, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Any(i => i.target == (object)target && (method == null || i.method == method));
+            After(delay, () => { if (!target.destroyed) Message(target, method); });
         }
 
         /// <summary>Runs an action after the given game seconds (the Animator's clip events use it).</summary>
@@ -449,7 +436,6 @@ namespace UnityEngine
             var mb = c as MonoBehaviour;
             if (mb == null) return;
             StopCoroutines(mb, co => true);
-            CancelInvoke(mb, null);
             pendingStart.Remove(mb);
         }
 
@@ -462,7 +448,6 @@ namespace UnityEngine
             int index = Scenes.FindIndex(s => s.Key == name);
             foreach (GameObject root in Roots().Where(r => !r.keepOnLoad).ToList()) DestroyNow(root);
             SceneManager.active = new Scene(name, index);
-            levelLoadTime = time;
             var previous = BeginBuild(false);
             Guard(Scenes[index].Value);
             EndBuild(previous, true);
@@ -515,12 +500,6 @@ namespace UnityEngine
                 if (Ready(co)) Step(co);
             }
 
-            foreach (InvokeEntry inv in invokes.Where(i => i.at <= time).ToList())
-            {
-                if (inv.target.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
-                Message(inv.target, inv.method);
-            }
             foreach (Timer t in timers.Where(t => t.at <= time).ToList())
             {
                 timers.Remove(t);
@@ -591,7 +570,6 @@ namespace UnityEngine
             objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();
-            invokes.Clear();
             timers.Clear();
             destroyQueue.Clear();
             prefabCache.Clear();
@@ -604,7 +582,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             clock = Stopwatch.StartNew();
             lastFrameAt = 0;
-            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
             timeScale = 1f;
             frameCount = 0;
         }

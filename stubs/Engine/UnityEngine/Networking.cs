@@ -26,7 +26,7 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string BackendHost = "api.game-backend.example";
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
@@ -43,8 +43,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone { get { return finished; } }
-        public bool isNetworkError { get { return finished && responseCode == 0; } }
-        public bool isHttpError { get { return responseCode >= 400; } }
 
         public UnityWebRequest(string url, string method)
         {
@@ -52,17 +50,9 @@ namespace UnityEngine.Networking
             this.method = method;
         }
 
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() }; }
-
         public void SetRequestHeader(string name, string value) { requestHeaders[name] = value; }
 
         public Dictionary<string, string> GetResponseHeaders() { return responseHeaders; }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return responseHeaders != null && responseHeaders.TryGetValue(name, out v) ? v : null;
-        }
 
         /// <summary>Points the backend's host at GAME_BACKEND when that setting is given.</summary>
         internal static string Route(string address)
@@ -120,8 +110,6 @@ namespace UnityEngine.Networking
             finished = true;
         }
 
-        public void Abort() { }
-        public void Dispose() { }
     }
 }
 
@@ -156,7 +144,5 @@ namespace UnityEngine
             }
         }
 
-        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
-        public void Dispose() { }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return instanceId; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object x, Object y)
@@ -77,7 +75,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is ScriptableObject so) return SerializedFields.CloneScriptable(so);
             if (original is Material m) return new Material(m);
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             GameObject copy = SerializedFields.CloneHierarchy(source, parent, worldPositionStays);
@@ -96,18 +93,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return EngineLoop.LiveComponents(true).OfType<T>().ToArray();
-        }
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.name = type.Name;
-            return so;
         }
     }
 

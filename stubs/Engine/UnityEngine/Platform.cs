@@ -18,9 +18,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return sceneName; } }
         public int buildIndex { get { return index; } }
-        public bool isLoaded { get { return sceneName != null; } }
-        public bool IsValid() { return sceneName != null; }
-        public GameObject[] GetRootGameObjects() { return EngineLoop.Roots().Where(r => !r.keepOnLoad).ToArray(); }
     }
 
     public static class SceneManager
@@ -29,7 +26,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() { return active; }
-        public static int sceneCountInBuildSettings { get { return EngineLoop.Scenes.Count; } }
 
         public static void LoadScene(string sceneName)
         {
@@ -67,7 +63,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-        /// <summary>Prefabs and ScriptableObjects from the scene list, text assets from src/Resources, blank art.</summary>
+        /// <summary>Prefabs from the scene list, text assets from src/Resources, blank art.</summary>
         public static Object Load(string path, Type type)
         {
             Object prefab = EngineLoop.LoadPrefab(path);
@@ -125,13 +121,10 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Unknown = 42 }
 
     public static class Application
     {
@@ -149,13 +142,9 @@ namespace UnityEngine
         public static string version { get { return "6.0.0"; } }
         public static string identifier { get { return "com.game.fantasy"; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static int targetFrameRate = 60;
-        public static bool runInBackground;
 
         /// <summary>No browser here: the URL is printed.</summary>
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
@@ -169,7 +158,6 @@ namespace UnityEngine
     {
         static ScreenOrientation current = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait = true, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-        public static int sleepTimeout;
 
         static bool Landscape { get { return current == ScreenOrientation.LandscapeLeft || current == ScreenOrientation.LandscapeRight; } }
         public static int width { get { return Landscape ? 1920 : 1080; } }
@@ -189,10 +177,7 @@ namespace UnityEngine
         public static float deltaTime { get { return EngineLoop.deltaTime; } }
         public static float unscaledTime { get { return EngineLoop.unscaledTime; } }
         public static float unscaledDeltaTime { get { return EngineLoop.unscaledDeltaTime; } }
-        public static float smoothDeltaTime { get { return EngineLoop.deltaTime; } }
         public static float realtimeSinceStartup { get { return EngineLoop.Realtime; } }
-        public static float timeSinceLevelLoad { get { return EngineLoop.time - EngineLoop.levelLoadTime; } }
-        public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get { return EngineLoop.frameCount; } }
         public static float timeScale { get { return EngineLoop.timeScale; } set { EngineLoop.timeScale = value; } }
     }
@@ -201,11 +186,7 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier { get { return "standin-" + Environment.MachineName.ToLowerInvariant(); } }
         public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -228,9 +209,5 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Errors.Add(exception + ""); Write("Exception: ", exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
-        public static bool isDebugBuild { get { return true; } }
     }
 }

@@ -168,14 +168,6 @@ namespace UnityEngine
             return go;
         }
 
-        internal static ScriptableObject CloneScriptable(ScriptableObject source)
-        {
-            var copy = (ScriptableObject)Activator.CreateInstance(source.GetType(), true);
-            CopyFields(source, copy, new Dictionary<Object, Object>());
-            copy.name = source.name + "(Clone)";
-            return copy;
-        }
-
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, CloneValue(f.GetValue(from), map));

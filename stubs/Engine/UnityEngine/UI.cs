@@ -26,30 +26,15 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public bool dragging { get; set; }
-        public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-    }
+    public struct RaycastResult { }
 
     public class EventSystem : UIBehaviour
     {
@@ -63,15 +48,11 @@ namespace UnityEngine.EventSystems
         /// <summary>Nothing is rendered, so no pointer hits any graphic.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
 
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
     [Serializable]
     public struct Navigation
     {
@@ -105,24 +86,15 @@ namespace UnityEngine.UI
         }
 
         public Rect GetPixelAdjustedRect() { return rectTransform.rect; }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { m_Color = targetColor; }
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
         public int fontSize = 14;
         public TextAnchor alignment;
-        public FontStyle fontStyle;
-        public bool supportRichText = true;
-        public Font font;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
         public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
         public float preferredHeight { get { return (m_Text.Count(ch => ch == '\n') + 1) * fontSize * 1.2f; } }
@@ -136,28 +108,17 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_OverrideSprite;
         public Type type;
         public FillMethod fillMethod;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
-        public bool fillClockwise = true;
         public float alphaHitTestMinimumThreshold;
         public float pixelsPerUnit { get { return 1f; } }
         public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) { return true; }
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Sprite overrideSprite { get { return m_OverrideSprite ?? m_Sprite; } set { m_OverrideSprite = value; } }
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
-        public Transition transition = Transition.ColorTint;
         public Navigation navigation;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
@@ -185,8 +146,6 @@ namespace UnityEngine.UI
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
         public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-        public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToList()) t.isOn = false; }
 
         internal void NotifyToggleOn(Toggle on)
         {
@@ -221,8 +180,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
-
         void Set(bool value, bool notify)
         {
             if (m_IsOn == value) return;
@@ -254,8 +211,6 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get { return m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         void Set(float input, bool notify)
         {
@@ -265,15 +220,6 @@ namespace UnityEngine.UI
             m_Value = v;
             if (notify) onValueChanged.Invoke(v);
         }
-    }
-
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        [SerializeField] float m_Value;
-        public float size = 0.2f;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (v == m_Value) return; m_Value = v; onValueChanged.Invoke(v); } }
     }
 
     public class InputField : Selectable
@@ -314,9 +260,7 @@ namespace UnityEngine.UI
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
         [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0, 1);
-        public bool horizontal = true, vertical = true, inertia = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        public Vector2 velocity { get; set; }
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
@@ -327,45 +271,17 @@ namespace UnityEngine.UI
             set { if (value == m_NormalizedPosition) return; m_NormalizedPosition = value; onValueChanged.Invoke(value); }
         }
 
-        public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
-        public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout;
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+        public float preferredWidth = -1, preferredHeight = -1;
     }
 
-    public abstract class LayoutGroup : UIBehaviour
+    public class VerticalLayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
-    }
-
-    public class ContentSizeFitter : UIBehaviour { }
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class RectMask2D : UIBehaviour { }
-    public class CanvasScaler : UIBehaviour { public Vector2 referenceResolution = new Vector2(1080, 1920); public float matchWidthOrHeight; }
-    public class GraphicRaycaster : UIBehaviour { }
-    public class Outline : UIBehaviour { public Color effectColor = Color.black; }
-    public class Shadow : UIBehaviour { public Color effectColor = Color.black; }
 
     public static class LayoutUtility
     {
@@ -378,29 +294,17 @@ namespace UnityEngine.UI
             return tmp != null ? tmp.preferredWidth : rect.rect.width;
         }
     }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
 
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     [Serializable]
     public class RectOffset
     {
         public int left, right, top, bottom;
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
-
-    public class Font : Object { }
 
     public sealed class CanvasRenderer : Component
     {
@@ -416,14 +320,9 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
         public bool overrideSorting;
-        public float planeDistance = 100f;
-        public float scaleFactor = 1f;
-        public string sortingLayerName = "Default";
-        public static void ForceUpdateCanvases() { }
     }
 
     /// <summary>Alpha and interactivity of a UI subtree.</summary>
@@ -431,11 +330,8 @@ namespace UnityEngine
     {
         [SerializeField] float m_Alpha = 1f;
         [SerializeField] bool m_Interactable = true;
-        [SerializeField] bool m_BlocksRaycasts = true;
-        public bool ignoreParentGroups;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 
     public static class RectTransformUtility
