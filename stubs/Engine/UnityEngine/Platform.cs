@@ -190,9 +190,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Errors and exceptions logged since the last Reset (tests read them).</summary>
-        public static readonly List<string> Errors = new List<string>();
-
         static void Write(string kind, object message)
         {
             Console.WriteLine(kind + message);
@@ -204,10 +201,10 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
-        public static void LogError(object message) { Errors.Add(message + ""); Write("Error: ", message); }
+        public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception exception) { Errors.Add(exception + ""); Write("Exception: ", exception); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 }
