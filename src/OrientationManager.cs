@@ -31,9 +31,9 @@ public class OrientationManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Forces a fixed orientation of the mode unless the screen is in one, then limits autorotation to the two orientations of
-	/// that mode and switches back to AutoRotation; the choice is persisted and onFlipped(true) is
-	/// called at once.
+	/// Forces a fixed orientation of the mode unless the screen is in one, then limits autorotation
+	/// to the two orientations of that mode and switches back to AutoRotation; the choice is
+	/// persisted and onFlipped(true) is called at once.
 	/// </summary>
 	public void SetOrientation(bool landscape, Action<bool> onFlipped) {
 		this.onFlipped = onFlipped;
