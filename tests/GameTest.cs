@@ -73,12 +73,7 @@ public abstract class GameTest : IDisposable
 
     protected static T Field<T>(object target, string name)
     {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new ArgumentException(name);
+        return (T)SceneList.FieldOf(target, name).GetValue(target);
     }
 
     /// <summary>The dialog's title and message while it shows, else null.</summary>

@@ -166,8 +166,7 @@ public class SignInTests : GameTest
     {
         EngineLoop.SetFocus(false);
         AuthManager auth = Find<AuthManager>();
-        typeof(AuthManager).GetField("_systemTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(auth, DateTime.Now.AddSeconds(-seconds));
+        SceneList.FieldOf(auth, "_systemTime").SetValue(auth, DateTime.Now.AddSeconds(-seconds));
         EngineLoop.SetFocus(true);
     }
 

@@ -115,10 +115,7 @@ public static class Device
         string field;
         Split(parts[0], out c, out field);
         string text = parts.Length > 1 ? parts[1] : string.Empty;
-        FieldInfo f = null;
-        for (System.Type t = c.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        if (f == null) throw new ArgumentException("No field " + field + " on " + c.GetType().Name);
-        object input = f.GetValue(c);
+        object input = SceneList.FieldOf(c, field).GetValue(c);
         if (input is TMP_InputField tmp)
         {
             tmp.text = text;
