@@ -240,7 +240,7 @@ namespace GameServer
                 var res = ctx.Response;
                 res.StatusCode = status;
                 res.ContentType = type;
-                res.Headers["Content-MD5"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes)).ToLowerInvariant();
+                res.Headers["Content-MD5"] = State.Md5Hex(bytes);
                 res.Headers["x-amzn-RequestId"] = Guid.NewGuid().ToString();
                 res.ContentLength64 = bytes.Length;
                 res.OutputStream.Write(bytes, 0, bytes.Length);

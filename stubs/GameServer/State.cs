@@ -357,7 +357,12 @@ namespace GameServer
 
         public static string Md5Hex(string text)
         {
-            return Hex(MD5.HashData(Encoding.UTF8.GetBytes(text)));
+            return Md5Hex(Encoding.UTF8.GetBytes(text));
+        }
+
+        public static string Md5Hex(byte[] bytes)
+        {
+            return Hex(MD5.HashData(bytes));
         }
 
         /// <summary>Reads a text the game sent through AESEncryption.EncryptText (same passphrase, derivation and cipher).</summary>
