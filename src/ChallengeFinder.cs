@@ -116,7 +116,7 @@ public class ChallengeFinder : MonoBehaviour
 
                     break;
                 case "not_granted":
-                case "failed_fb":
+                case "failed_FB":
                     GameManager.ShowMessage(RenneVo.Tools.LanguageManager.Get("no_permission"), RenneVo.Tools.LanguageManager.Get("notif_no_permission"), RenneVo.Tools.LanguageManager.Get("continue"), string.Empty, string.Empty);
                     break;
                 // The loading screen is left as it is on this branch.

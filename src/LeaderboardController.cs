@@ -182,7 +182,7 @@ public class LeaderboardController : SceneController
 					GetLeaderboard ();
 					break;
 				case "not_granted":
-				case "failed_fb":
+				case "failed_FB":
 					// On refusal the slider returns to global, which fires this method again with
 					// 0 and reloads the global board.
 					facebookSlider.value = 0;

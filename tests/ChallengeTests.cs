@@ -314,7 +314,7 @@ public class ChallengeTests : GameTest
     {
         Club me = LoginToMap();
         Open(true);
-        FB.PickedFriends = new[] { "501", "502", "503" };
+        Environment.SetEnvironmentVariable("FB_INVITE_FRIENDS", "501,502,503");
         Tap("ChallengesController.SendFacebookInvites");
         JoinFacebook(me);
 

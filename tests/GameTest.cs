@@ -28,9 +28,10 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_BACKEND", server.BaseUrl);
         Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", server.BaseUrl);
         Environment.SetEnvironmentVariable("FB_USER_ID", null);
+        Environment.SetEnvironmentVariable("FB_INVITE_FRIENDS", null);
+        Environment.SetEnvironmentVariable("FB_LOGIN_ERROR", null);
         Quit();
         Facebook.Unity.FB.LogOut();
-        Facebook.Unity.FB.PickedFriends = new string[0];
         GoogleMobileAds.Api.StandInAd.FailLoads = false;
         UnityEngine.Purchasing.StoreStandIn.Paid = false;
         SceneList.Register();
@@ -64,6 +65,8 @@ public abstract class GameTest : IDisposable
         Assert.True(Device.Run(command, output));
         Assert.True(output.ToString() == "", output.ToString());
     }
+    /// <summary>A command on the backend stand-in's standard input.</summary>
+    protected void Backend(string command) { GameServer.Program.Command(State, command); }
     protected static void Tap(string handler) { Run("tap " + handler); }
     protected static void Type(string field, string text) { Run("type " + field + " " + text); }
     protected static bool Until(Func<bool> condition, float seconds = 15) { return Device.Until(condition, seconds); }

@@ -29,12 +29,10 @@ public class MapTests : GameTest
     }
 
     /// <summary>A page shown over the current one, as the screens' own pages are.</summary>
-    static void ShowPage(NavigationState state, Perks? perk = null)
+    static void ShowPage(NavigationState state)
     {
         var page = new GameObject("page").AddComponent<NavigationPage>();
         page.state = state;
-        page.upgradesPerk = perk != null;
-        page.perk = perk ?? Perks.physioTeam;
         page.Showing();
     }
 
@@ -137,8 +135,7 @@ public class MapTests : GameTest
     {
         Club club = ToMap();
         Load("MainMenu.LoadTeamManagement", "TeamSelect");
-        ShowPage(NavigationState.Player_Info, Perks.physioTeam);
-        Assert.True(ProfileBar.instance.upgradeTab.gameObject.activeSelf);
+        Assert.True(ProfileBar.instance.upgradeTab.gameObject.activeSelf, "the lineup offers the physio team");
         Tap("ProfileBar.UpgradeClicked");
         Assert.True(Until(() => Shows("backImg")));
         Assert.Equal("UPGRADE PHYSIO TEAM", Text(UpgradePerksController.instance, "title"));
@@ -182,10 +179,7 @@ public class MapTests : GameTest
         ToMap();
         var menu = Find<MainMenu>();
 
-        Tap("MainMenu.MenuPointerDown");
-        Assert.True(menu.isOpen);
-        Tap("MainMenuItem#0.OnPointerEnter");
-        Tap("MainMenu.PointerUp");
+        Run("drag MainMenu MainMenuItem#0");
         Assert.True(Until(() => SceneName == "TeamSelect" && !menu.isOpen), "released over the team");
 
         foreach (var (load, scene) in new[] { ("LoadCurrentChallenges", "Challenges"), ("LoadLeaderboard", "Leaderboard"),
@@ -218,11 +212,13 @@ public class MapTests : GameTest
         Assert.True(Until(OnMap));
         Load("ProfileBar.DollarsClicked", "Shop");
 
-        // History: the team page, then a page over it; back goes to the team page, then home.
+        // History: the shop, the team page, then a page over it; back goes to the team page, the shop, then home.
         Load("MainMenu.LoadTeamManagement", "TeamSelect");
         ShowPage(NavigationState.Player_Info);
         Tap("ProfileBar.BackClicked");
         Assert.Equal((SolmebexScenes.TeamSelection, NavigationState.Default), (NavigationManager.CurrentNavItem().scene, NavigationManager.CurrentNavItem().state));
+        Run("back");
+        Assert.True(Until(() => SceneName == "Shop" && !GameManager.instance.loadingPanel.gameObject.activeSelf && !Shows("helpBtn")), "back to the shop, which has no help");
         Run("back");
         Assert.True(Until(OnMap));
     }
@@ -236,7 +232,7 @@ public class MapTests : GameTest
         lock (State.Sync) left = State.Current.End - DateTime.Now;
         Assert.True(Until(() => value.text.StartsWith(left.Days + "d ")), value.text);
 
-        lock (State.Sync) State.Current.End = DateTime.Now.AddSeconds(3);
+        Backend("round-ends 3");
         Load("MainMenu.LoadTeamManagement", "TeamSelect");
         Load("ProfileBar.HomeClicked", "Map");
         Assert.True(Until(() => value.text.StartsWith("0d 00h 00m 0")), value.text);
@@ -253,24 +249,19 @@ public class MapTests : GameTest
         Camera cam = Camera.main;
         PinchZoom zoom = cam.GetComponent<PinchZoom>();
         Func<bool> inside = () => Math.Abs(cam.transform.position.x - zoom.map.position.x) + cam.orthographicSize * cam.aspect <= 10.001f;
-        var input = Find<InputHandler>();
-        var data = new PointerEventData(EventSystem.current);
 
-        Input.mousePosition = new Vector3(500, 900);
-        input.OnBeginDrag(data);
-        Input.mousePosition = new Vector3(600, 900);
-        input.OnDrag(data);
-        Assert.True(zoom.map.position.x > 0 && inside(), "the map follows the pointer");
-        Input.mousePosition = new Vector3(20000, 900);
-        input.OnDrag(data);
-        input.OnEndDrag(data);
+        Run("drag InputHandler 640,960");
+        Assert.True(zoom.map.position.x > 0 && inside(), "the map follows the finger");
+        Run("drag InputHandler 20000,960");
         Assert.True(inside(), "the map stays in bounds");
 
-        Input.mousePosition = new Vector3(540, 960);
         if (touchScreen)
-            Input.touches = new[] { new Touch { position = new Vector2(300, 900), deltaPosition = new Vector2(-50, 0) }, new Touch { position = new Vector2(800, 900), deltaPosition = new Vector2(50, 0) } };
+            Run("pinch 400");
         else
+        {
+            Input.mousePosition = new Vector3(540, 960);
             Input.mouseScrollDelta = new Vector2(0, 1);
+        }
         Assert.True(Until(() => cam.orthographicSize == zoom.maxZoom, 3), "zoomed in to the closest");
         Assert.True(inside());
     }

@@ -86,6 +86,19 @@ public class ScreensTests : GameTest
     }
 
     [Fact]
+    public void AFacebookErrorOnTheLeaderboardSaysSoAndGoesBackToGlobal()
+    {
+        Environment.SetEnvironmentVariable("FB_LOGIN_ERROR", "Facebook is unreachable");
+        LoginToMap();
+        var board = Open<LeaderboardController>("MainMenu.LoadLeaderboard");
+
+        Tap("LeaderboardController.FacebookGlobalSliderClicked");
+        Tap("NotificationPanel.CloseShare");
+        Assert.True(Until(() => Dialog() != null && Dialog().StartsWith(LanguageManager.Get("failed_fb_friendlist"))));
+        Assert.Equal(0, Field<Slider>(board, "facebookSlider").value);
+    }
+
+    [Fact]
     public void ProfileShowsTheClubChangesTheEmailResetsThePasswordAndJoinsFacebook()
     {
         Club me = LoginToMap();

@@ -164,16 +164,16 @@ public class SignInTests : GameTest
 
     static void AwayFor(double seconds)
     {
-        EngineLoop.SetFocus(false);
+        Run("focus false");
         AuthManager auth = Find<AuthManager>();
         SceneList.FieldOf(auth, "_systemTime").SetValue(auth, DateTime.Now.AddSeconds(-seconds));
-        EngineLoop.SetFocus(true);
+        Run("focus true");
     }
 
     [Fact]
     public void ComingBackSoonRefreshesTheTokens()
     {
-        State.SqsLifetime = TimeSpan.FromMinutes(14);
+        Backend("sqs-lifetime 840");
         LoginToMap();
         string token = AuthManager.a0id;
 
@@ -187,11 +187,8 @@ public class SignInTests : GameTest
     public void ComingBackLaterRefreshesTheUserAndChecksTheVersion()
     {
         Club club = LoginToMap();
-        lock (State.Sync)
-        {
-            club.Coins = 777;
-            State.InstalledVersionStatus = "upgradeAvailable";
-        }
+        lock (State.Sync) club.Coins = 777;
+        Backend("version upgradeAvailable");
 
         AwayFor(400);
 
@@ -202,9 +199,9 @@ public class SignInTests : GameTest
     [Fact]
     public void ARefreshThatFailsTwiceSaysSoAndLogsOut()
     {
-        State.SqsLifetime = TimeSpan.FromMinutes(14);
+        Backend("sqs-lifetime 840");
         LoginToMap();
-        lock (State.Sync) State.Accounts.Single(a => a.Email == "coach@club.example").Password = "changed";
+        Backend("password coach@club.example changed1");
 
         AwayFor(60);
 
@@ -218,7 +215,7 @@ public class SignInTests : GameTest
     [Fact]
     public void TheTokensAreRefreshedBeforeTheQueueCredentialsExpire()
     {
-        State.SqsLifetime = TimeSpan.FromMinutes(10);
+        Backend("sqs-lifetime 600");
         LoginToMap();
         string token = AuthManager.a0id;
 
@@ -228,7 +225,7 @@ public class SignInTests : GameTest
     [Fact]
     public void ADeprecatedVersionIsBlockedUntilUpdated()
     {
-        State.InstalledVersionStatus = "deprecated";
+        Backend("version deprecated");
         Boot();
 
         Assert.True(Until(() => Dialog() != null));
@@ -241,7 +238,7 @@ public class SignInTests : GameTest
     public void AServerInMaintenanceIsReportedOnTheLandingPage()
     {
         BootToLogin();
-        lock (State.Sync) State.ModuleStatus["v6"] = "maintenance";
+        Backend("health v6 maintenance");
         LoginWithEmail("coach@club.example", "secret123");
 
         Assert.True(Until(() => Dialog() != null));

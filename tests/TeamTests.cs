@@ -182,7 +182,7 @@ public class TeamTests : GameTest
         pages.GoToPage(0);
         Assert.False(info.GetComponent<Animator>().GetBool("to1"));
         pages.GoToPage(1);
-        Assert.True(info.GetComponent<Animator>().GetBool("to2"));
+        Assert.True(Until(() => Field<PlayerInfoStats>(info, "statsInfo").gameObject.activeInHierarchy && !Field<PlayerInfoMain>(info, "mainInfo").gameObject.activeInHierarchy), "the second page");
     }
 
     [Fact]
@@ -237,21 +237,13 @@ public class TeamTests : GameTest
         Assert.Equal(100000000 + first.Price / 2 + second.Price / 2, club.Money);
     }
 
-    /// <summary>Drags a slot's player onto another slot, laid out apart from the rest, with one finger.</summary>
-    static void Drag(int from, int to)
-    {
-        PlayerPlaceholder source = Slot(from), target = Slot(to);
-        target.position.transform.position = new Vector3(1, 2, 0);
-        Touch(source.transform.position);
-        source.OnBeginDrag();
-        Touch(target.transform.position);
-        source.OnDrag();
-        source.OnEndDrag();
-        Input.touches = new Touch[0];
-        target.position.transform.position = Vector3.zero;
-    }
+    /// <summary>Drags a slot's player onto another slot with one finger, as the device does.</summary>
+    static void Drag(int from, int to) { Run("drag " + Spec(Slot(from)) + " " + Spec(Slot(to))); }
 
-    static void Touch(Vector3 world) { Input.touches = new[] { new Touch { position = Camera.main.WorldToScreenPoint(world) } }; }
+    static string Spec(PlayerPlaceholder slot)
+    {
+        return "PlayerPlaceholder#" + EngineLoop.Roots().SelectMany(r => r.GetComponentsInChildren<PlayerPlaceholder>()).Where(p => p.gameObject.activeInHierarchy).ToList().IndexOf(slot);
+    }
 
     [Fact]
     public void DraggingSwapsStartersSubstitutesFromTheBenchAndWithoutSubstitutionsOffersThePhysio()

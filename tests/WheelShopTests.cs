@@ -50,6 +50,17 @@ public class WheelShopTests : GameTest
     }
 
     [Fact]
+    public void SwipingTheWheelSpinsIt()
+    {
+        Club club = LoginToMap();
+        Open("MapController.LoadMinigame", "WheelMiniGame");
+        Run("drag SpinWheel 540,1800");
+
+        Assert.True(Until(() => Find<SpinWheel>().GetWinningItem() != null), "spun");
+        lock (State.Sync) Assert.Equal(2, club.Spins);
+    }
+
+    [Fact]
     public void SpinWithNoSpinsLeftSaysSo()
     {
         Club club = LoginToMap(setup: c => c.Spins = c.FreeSpins = 0);
@@ -177,17 +188,23 @@ public class WheelShopTests : GameTest
         int Rows() { return GameObject.FindGameObjectsWithTag("Notification").Length; }
         lock (State.Sync) for (int i = 0; i < 3; i++) State.CreateChallenge(rival, club);
 
-        Assert.True(Until(() => Rows() == 3), "listed");
+        Assert.True(Until(() => Field<GameObject>(Find<NotificationListingManager>(), "button").activeSelf), "listed");
+        Tap("NotificationListingManager.Toggle");
+        Assert.True(Until(() => Rows() == 3), "shown");
         Assert.Equal("<b>New challenge</b>\nRivals (Rivals Boss) has challenged you!", Find<NotificationItem>().GetComponentInChildren<UnityEngine.UI.Text>().text);
         Tap("NotificationItem#0.OnClick");
         Assert.True(Until(() => SceneName == "Challenges"), "challenges");
         Assert.True(Until(() => { lock (State.Sync) return queue.Count == 2; }), "deleted");
 
+        Assert.True(Until(() => Rows() == 0), "the list closed");
+        Tap("NotificationListingManager.Toggle");
+        Assert.True(Until(() => Rows() == 2), "shown again");
         Tap("NotificationItem#0.Remove");
         Assert.Equal(1, Rows());
         Tap("NotificationListingManager.ClearAllNotifications");
         Assert.Empty(AmazonSQS.instance.GetMessages());
         Assert.False(Field<GameObject>(Find<NotificationListingManager>(), "button").activeSelf);
+        Assert.True(Until(() => Rows() == 0), "hidden");
         Assert.True(Until(() => { lock (State.Sync) return queue.Count == 0; }), "all deleted");
     }
 

@@ -133,7 +133,7 @@ namespace GameServer
         /// <summary>The latest front end version; null takes the installed one as the latest.</summary>
         public string LatestVersion;
         public TimeSpan CounterWindow;
-        /// <summary>How long the SQS credentials a sign-in hands out last (settable by tests).</summary>
+        /// <summary>How long the SQS credentials a sign-in hands out last.</summary>
         public TimeSpan SqsLifetime = TimeSpan.FromHours(1);
         /// <summary>Where SQS queue URLs point (the server's own address).</summary>
         public string BaseUrl = "";
@@ -365,22 +365,33 @@ namespace GameServer
             return Hex(MD5.HashData(bytes));
         }
 
+        /// <summary>The key and IV that AESEncryption derives from its passphrase.</summary>
+        static readonly byte[] KeyIv = Rfc2898DeriveBytes.Pbkdf2(SHA256.HashData(Encoding.UTF8.GetBytes("ENCRYPTION_KEY_PLACEHOLDER")), new byte[8], 1000, HashAlgorithmName.SHA1, 48);
+
         /// <summary>Reads a text the game sent through AESEncryption.EncryptText (same passphrase, derivation and cipher).</summary>
         public static string Decrypt(string text)
         {
             try
             {
-                byte[] pass = SHA256.HashData(Encoding.UTF8.GetBytes("ENCRYPTION_KEY_PLACEHOLDER"));
-                byte[] keyIv = Rfc2898DeriveBytes.Pbkdf2(pass, new byte[8], 1000, HashAlgorithmName.SHA1, 48);
                 using (var aes = Aes.Create())
                 {
-                    aes.Key = keyIv.Take(32).ToArray();
-                    return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(text), keyIv.Skip(32).ToArray()));
+                    aes.Key = KeyIv.Take(32).ToArray();
+                    return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(text), KeyIv.Skip(32).ToArray()));
                 }
             }
             catch (Exception)
             {
                 throw new ApiError(400, BadRequest, "Unreadable encrypted field");
+            }
+        }
+
+        /// <summary>A text as the game sends it through AESEncryption.EncryptText (a password set on the web site).</summary>
+        public static string Encrypt(string text)
+        {
+            using (var aes = Aes.Create())
+            {
+                aes.Key = KeyIv.Take(32).ToArray();
+                return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), KeyIv.Skip(32).ToArray()));
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: the device's input, one command a line (tap, type, back, look, wait, quit).
+// Stand-in for the Unity player: the device's input, one command a line (tap, type, back, focus, drag, pinch, look, wait, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,9 @@ public static class Device
                 case "tap": Tap(rest); return true;
                 case "type": Type(rest); return true;
                 case "back": Input.PressKey(KeyCode.Escape); return true;
+                case "focus": EngineLoop.SetFocus(bool.Parse(rest)); return true;
+                case "drag": Drag(rest); return true;
+                case "pinch": Pinch(float.Parse(rest, CultureInfo.InvariantCulture)); return true;
                 case "look": output.Write(Look()); return true;
                 case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return true;
                 case "quit": EngineLoop.Reset(); return false;
@@ -41,6 +44,7 @@ public static class Device
         }
         catch (Exception e)
         {
+            Input.touches = new Touch[0];
             output.WriteLine("Device: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
             return true;
         }
@@ -101,6 +105,82 @@ public static class Device
         m.Invoke(c, args);
     }
 
+    /// <summary>
+    /// One finger pressed on a component's object, moved in steps to another component's object (or to a
+    /// screen point "x,y") and lifted, as the touch screen gives it. The first object gets its pointer-down,
+    /// begin-drag, drag, end-drag and pointer-up handlers, the second its pointer-enter and, on the lift,
+    /// pointer-exit, as the EventSystem (or an EventTrigger wired to them) sends them.
+    /// </summary>
+    static void Drag(string rest)
+    {
+        string[] parts = rest.Split(' ');
+        Component from = Find(parts[0]), to = parts[1].Contains(",") ? null : Find(parts[1]);
+        string[] xy = parts[1].Split(',');
+        Vector2 start = ScreenPoint(from), end = to != null ? ScreenPoint(to) : new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+        Vector2 step = (end - start) / Steps;
+        Frame(() => Send(from, n => n.EndsWith("PointerDown")), Finger(TouchPhase.Began, start));
+        for (int i = 1; i <= Steps; i++)
+        {
+            Frame(() =>
+            {
+                if (i == 1) Send(from, n => n == "OnBeginDrag");
+                Send(from, n => n == "OnDrag");
+                if (i == Steps && to != null) Send(to, n => n == "OnPointerEnter");
+            }, Finger(TouchPhase.Moved, start + step * i, step));
+        }
+        Frame(() =>
+        {
+            Send(from, n => n.EndsWith("PointerUp"));
+            Send(from, n => n == "OnEndDrag");
+            if (to != null) Send(to, n => n == "OnPointerExit");
+        }, Finger(TouchPhase.Ended, end));
+        Frame(null);
+    }
+
+    const int Steps = 10;
+
+    /// <summary>Two fingers either side of the screen's centre, moved apart by the given pixels (together if negative) in steps, then lifted.</summary>
+    static void Pinch(float pixels)
+    {
+        Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f), gap = new Vector2(200, 0), step = new Vector2(pixels / 2f / Steps, 0);
+        for (int i = 0; i <= Steps + 1; i++)
+        {
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i > Steps ? TouchPhase.Ended : TouchPhase.Moved;
+            Vector2 moved = step * Math.Min(i, Steps), delta = phase == TouchPhase.Moved ? step : Vector2.zero;
+            Frame(null, Finger(phase, centre - gap - moved, -delta), Finger(phase, centre + gap + moved, delta));
+        }
+        Frame(null);
+    }
+
+    static Touch Finger(TouchPhase phase, Vector2 position, Vector2 delta = default(Vector2))
+    {
+        return new Touch { phase = phase, position = position, deltaPosition = delta };
+    }
+
+    /// <summary>Puts the fingers on the screen (none: all lifted), sends the frame's pointer events, then runs the frame.</summary>
+    static void Frame(Action events, params Touch[] fingers)
+    {
+        Input.touches = fingers;
+        if (events != null) events();
+        EngineLoop.Tick();
+    }
+
+    static Vector2 ScreenPoint(Component c)
+    {
+        return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(c.transform.position) : (Vector2)c.transform.position;
+    }
+
+    /// <summary>Calls the component's public pointer handlers whose names match, with the event's data where they take it.</summary>
+    static void Send(Component c, Func<string, bool> name)
+    {
+        foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => name(x.Name)))
+        {
+            ParameterInfo[] ps = m.GetParameters();
+            if (ps.Length == 0) m.Invoke(c, null);
+            else if (ps.Length == 1 && ps[0].ParameterType.IsAssignableFrom(typeof(PointerEventData))) m.Invoke(c, new object[] { new PointerEventData(EventSystem.current) });
+        }
+    }
+
     static object Convert(string text, System.Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text);
@@ -129,11 +209,13 @@ public static class Device
         else throw new ArgumentException(field + " is not an input");
     }
 
-    /// <summary>The active scene and its active objects as an indented tree, with the values the screen shows.</summary>
+    /// <summary>The active scene, the main camera's position and size, and its active objects as an indented tree, with the values the screen shows.</summary>
     public static string Look()
     {
         var sb = new StringBuilder();
         sb.AppendLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Camera cam = Camera.main;
+        if (cam != null) sb.AppendLine("Camera: " + (Vector2)cam.transform.position + " size " + cam.orthographicSize.ToString("0.##", CultureInfo.InvariantCulture));
         foreach (GameObject root in EngineLoop.Roots()) Tree(root, 1, sb);
         return sb.ToString();
     }
@@ -159,7 +241,7 @@ public static class Device
         if (c is InputField input) return Quote(input.text);
         if (c is Toggle toggle) return toggle.isOn ? "on" : "off";
         if (c is Slider slider) return slider.value.ToString(CultureInfo.InvariantCulture);
-        if (c is SpriteRenderer sprite && sprite.sprite != null) return sprite.sprite.name;
+        if (c is SpriteRenderer sprite && sprite.sprite != null) return sprite.sprite.name + " at " + (Vector2)c.transform.position;
         return null;
     }
 

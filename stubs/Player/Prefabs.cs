@@ -92,7 +92,12 @@ public static partial class SceneList
         On(Add<Button>(item.gameObject).onClick, item, "OnClick");
         var list = Make<NotificationListingManager>("NotificationListing", parent);
         Set(list, "notificationItemGO", item.gameObject);
-        Add<Animator>(Fill(list).gameObject);
+        // The list starts closed; its clips show and hide the rows: "trigger" opens the list when closed and
+        // closes it when open, "hide" closes it.
+        var clips = Add<Animator>(Fill(list).gameObject);
+        GO(list, "content").SetActive(false);
+        clips.AddClipActive("trigger", 0.25f, "content", true, true);
+        clips.AddClipActive("hide", 0.25f, "content", false);
         On(Add<Button>(GO(list, "button")).onClick, list, "Toggle");
     }
 

@@ -17,6 +17,8 @@ public static class Program
         }) { IsBackground = true };
         reader.Start();
 
+        // The device is a phone: a touch screen.
+        Input.touchSupported = true;
         Device.Boot();
         while (true)
         {

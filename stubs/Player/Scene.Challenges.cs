@@ -25,6 +25,7 @@ public static partial class SceneList
         states.currentChallenges = Make<ChallengesCurrent>("currentChallenges", root);
         states.currentChallenges.challengeItemGO = item;
         Page(states.currentChallenges, NavigationState.Challenges_Current);
+        Upgrades(states.currentChallenges.GetComponent<NavigationPage>(), Perks.medicalTeam);
         states.previousChallenges = Make<ChallengesPrevious>("previousChallenges", root);
         states.previousChallenges.challengeItemGO = item;
         Page(states.previousChallenges, NavigationState.Challenges_Previous);

@@ -8,7 +8,7 @@ public static partial class SceneList
     {
         Common();
         var go = Obj("PlayerMarket");
-        Add<Navigation_StartShow>(go);
+        Upgrades(Add<Navigation_StartShow>(go), Perks.scoutingTeam);
         var market = Fill(Add<PlayerMarketController>(go));
 
         PlayerMarketFilters filters = market.filters;

@@ -8,6 +8,7 @@ public static partial class SceneList
     {
         Common();
         var shop = Fill(Make<ShopSceneController>("Shop"));
+        Add<Navigation_StartShow>(shop.gameObject);
         Add<Purchaser>(shop.gameObject);
     }
 }

@@ -8,7 +8,9 @@ public static partial class SceneList
     {
         Common();
         var go = Obj("TeamSelect");
-        Add<Navigation_TeamSelect>(go);
+        // The lineup's own limit is its substitutions (the subs counter; TeamView refuses a swap without
+        // them by offering the physio team), so the page offers the physio team.
+        Upgrades(Add<Navigation_TeamSelect>(go), Perks.physioTeam);
         var team = Fill(Add<TeamSelectionController>(go));
         Click(team, "finishBtn", team, "FinishSetup");
 
@@ -20,19 +22,25 @@ public static partial class SceneList
         GameObject pitch = GO(view, "startingTeam");
         Under(pitch, view, "goalerTr", "defenceTr", "midfieldTr", "forwardTr");
         var starters = Get<TeamPositionMarker[]>(view, "startingTeamPos");
-        foreach (TeamPositionMarker m in starters)
+        // Each slot has a spot of its own on the screen, where the lines' layout would put it, so that a
+        // finger finds it: the starters in rows of four, the bench below them.
+        for (int i = 0; i < starters.Length; i++)
         {
+            TeamPositionMarker m = starters[i];
             Add<LayoutElement>(m.gameObject);
             None(m, "currentPlayer");
             m.transform.SetParent(m == starters[0] ? GO(view, "goalerTr").transform : pitch.transform, false);
+            m.transform.position = new Vector3(i % 4 * 1.4f - 2.1f, 3.5f - i / 4 * 2f);
         }
         foreach (string side in new[] { "Portrait", "Landscape" })
         {
-            foreach (TeamPositionMarker m in Get<TeamPositionMarker[]>(view, "subs" + side + "Pos"))
+            var bench = Get<TeamPositionMarker[]>(view, "subs" + side + "Pos");
+            for (int i = 0; i < bench.Length; i++)
             {
-                m.position = TeamPosition.Bench;
-                None(m, "currentPlayer");
-                m.transform.SetParent(GO(view, "subs" + side).transform, false);
+                bench[i].position = TeamPosition.Bench;
+                None(bench[i], "currentPlayer");
+                bench[i].transform.SetParent(GO(view, "subs" + side).transform, false);
+                bench[i].transform.position = new Vector3(i * 1.1f - 2.2f, -3.5f);
             }
         }
         // The slot prefab, kept out of the scene under an inactive holder.
@@ -71,7 +79,12 @@ public static partial class SceneList
         Click(info, "sellPlayer", info, "SellPlayer");
         Click(info, "buyPlayer", info, "BuyPlayer");
         var pages = Fill(Add<PlayerInfoAnimation>(info.gameObject));
-        Add<Animator>(info.gameObject);
+        // Its clips switch the pages: "to1" shows the first, "to2" the second.
+        var clips = Add<Animator>(info.gameObject);
+        foreach (var (trigger, page, shown) in new[] { ("to1", "page1", true), ("to1", "page2", false), ("to2", "page1", false), ("to2", "page2", true) })
+            clips.AddClipActive(trigger, 0.3f, page, shown);
+        Under(GO(pages, "page1"), info, "mainInfo");
+        Under(GO(pages, "page2"), info, "statsInfo");
         GO(pages, "page2").SetActive(false);
     }
 

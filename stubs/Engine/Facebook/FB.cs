@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): one stand-in account signs in; settings FB_USER_ID, FB_USER_NAME, FB_USER_EMAIL.
+// Stand-in for the Facebook SDK (Facebook.Unity): one stand-in account signs in; settings FB_USER_ID, FB_USER_NAME, FB_USER_EMAIL;
+// the request dialog picks the friends in the setting FB_INVITE_FRIENDS; a sign-in fails with the setting FB_LOGIN_ERROR.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,9 +79,15 @@ namespace Facebook.Unity
 
         public static void ActivateApp() { Debug.Log("FB: ActivateApp"); }
 
-        /// <summary>Signs in the stand-in account, granting what was asked on top of what it had.</summary>
+        /// <summary>Signs in the stand-in account, granting what was asked on top of what it had; with the setting FB_LOGIN_ERROR, answers that error instead, as when Facebook fails.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback = null)
         {
+            string error = Setting("FB_LOGIN_ERROR", "");
+            if (error != "")
+            {
+                EngineLoop.NextFrame(() => { if (callback != null) callback(new Result { Error = error, RawResult = "{\"error\":\"" + error + "\"}" }); });
+                return;
+            }
             var granted = new HashSet<string>(permissions ?? new string[0]);
             if (AccessToken.CurrentAccessToken != null) granted.UnionWith(AccessToken.CurrentAccessToken.Permissions);
             AccessToken.CurrentAccessToken = AccessToken.Issue(granted);
@@ -110,15 +117,11 @@ namespace Facebook.Unity
             EngineLoop.NextFrame(() => callback(result));
         }
 
-        /// <summary>The friends a test's own call picks in the next request dialog (none unless set).</summary>
-        public static string[] PickedFriends = new string[0];
-
-        /// <summary>Answers the ids it was given (or, with none, those picked in the dialog), or none.</summary>
+        /// <summary>Answers the ids it was given (or, with none, those picked in the dialog: the setting FB_INVITE_FRIENDS, ids separated by commas), or none.</summary>
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            string[] ids = (to ?? PickedFriends).ToArray();
-            PickedFriends = new string[0];
+            string[] ids = (to ?? Setting("FB_INVITE_FRIENDS", "").Split(',', StringSplitOptions.RemoveEmptyEntries)).ToArray();
             var result = new Result { RequestID = Guid.NewGuid().ToString("N"), To = ids };
             result.RawResult = Newtonsoft.Json.JsonConvert.SerializeObject(new { request = result.RequestID, to = ids });
             EngineLoop.NextFrame(() => { if (callback != null) callback(result); });

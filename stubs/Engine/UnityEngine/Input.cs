@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (no touch or mouse here unless a test sets them; the device stand-in presses the back key), attributes.
+// Stand-in for the Unity engine: Input (no touch or mouse here unless set; the device stand-in presses the back key and puts fingers on the screen), attributes.
 using System;
 using System.Collections.Generic;
 
@@ -33,7 +33,7 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        /// <summary>Stand-in switches for tests (none of them is set by the device stand-in): a touch screen, fingers, a pointer (following the first finger unless set), a wheel.</summary>
+        /// <summary>Set by the device stand-in or a test: a touch screen, fingers, a pointer (following the first finger unless set), a wheel.</summary>
         public static bool touchSupported { get; set; }
         public static Touch[] touches { get { return fingers.ToArray(); } set { fingers = new List<Touch>(value); } }
         public static Vector3 mousePosition { get { return mouse ?? (fingers.Count > 0 ? (Vector3)fingers[0].position : Vector3.zero); } set { mouse = value; } }

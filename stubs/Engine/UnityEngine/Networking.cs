@@ -107,7 +107,8 @@ namespace UnityEngine.Networking
             {
                 error = e.InnerException != null ? e.InnerException.Message : e.Message;
             }
-            finished = true;
+            // Unity reports a request done from the frame loop, no earlier than the next frame.
+            EngineLoop.NextFrame(() => finished = true);
         }
 
     }

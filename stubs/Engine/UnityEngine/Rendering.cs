@@ -143,7 +143,8 @@ namespace UnityEngine
 
     /// <summary>
     /// The events an animation clip calls: when the trigger is set (or, with an empty trigger, when
-    /// the Animator is enabled), each method is sent to the object after the clip's length.
+    /// the Animator is enabled), each method is sent to the object after the clip's length; and the
+    /// active state the clip animates of an object under the Animator's (path), set or flipped.
     /// The scene list gives them; clips are art and are not here.
     /// </summary>
     [Serializable]
@@ -151,9 +152,11 @@ namespace UnityEngine
     {
         public string trigger;
         public float length;
-        public string[] methods;
+        public string[] methods = new string[0];
         public bool inTurn;
         public int turn;
+        public string path;
+        public bool active, flip;
     }
 
     public sealed class Animator : Behaviour
@@ -174,6 +177,12 @@ namespace UnityEngine
             m_ClipEvents.Add(new ClipEvents { trigger = trigger, length = length, methods = methodPerState, inTurn = true });
         }
 
+        /// <summary>Scene list: an object under this one (a path) that the clip for this trigger shows or hides, or with flip shows when hidden and hides when shown.</summary>
+        public void AddClipActive(string trigger, float length, string path, bool active, bool flip = false)
+        {
+            m_ClipEvents.Add(new ClipEvents { trigger = trigger, length = length, path = path, active = active, flip = flip });
+        }
+
         void OnEnable() { Play(string.Empty); }
 
         void Play(string trigger)
@@ -185,6 +194,8 @@ namespace UnityEngine
                 {
                     if (this == null || !isActiveAndEnabled) return;
                     foreach (string method in methods) gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+                    Transform animated = string.IsNullOrEmpty(clip.path) ? null : transform.Find(clip.path);
+                    if (animated != null) animated.gameObject.SetActive(clip.flip ? !animated.gameObject.activeSelf : clip.active);
                 });
             }
         }
