@@ -183,6 +183,8 @@ public class TeamTests : GameTest
         Assert.False(info.GetComponent<Animator>().GetBool("to1"));
         pages.GoToPage(1);
         Assert.True(Until(() => Field<PlayerInfoStats>(info, "statsInfo").gameObject.activeInHierarchy && !Field<PlayerInfoMain>(info, "mainInfo").gameObject.activeInHierarchy), "the second page");
+        Run("drag PlayerInformation 1000,960");
+        Assert.True(Until(() => Field<PlayerInfoMain>(info, "mainInfo").gameObject.activeInHierarchy), "swiped back to the first page");
     }
 
     [Fact]

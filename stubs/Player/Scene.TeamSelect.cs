@@ -79,8 +79,9 @@ public static partial class SceneList
         Click(info, "sellPlayer", info, "SellPlayer");
         Click(info, "buyPlayer", info, "BuyPlayer");
         var pages = Fill(Add<PlayerInfoAnimation>(info.gameObject));
-        // Its clips switch the pages: "to1" shows the first, "to2" the second.
+        // Its clips switch the pages: "to1" shows the first, "to2" the second; a swipe switches them too.
         var clips = Add<Animator>(info.gameObject);
+        Add<SwipeManager>(info.gameObject);
         foreach (var (trigger, page, shown) in new[] { ("to1", "page1", true), ("to1", "page2", false), ("to2", "page1", false), ("to2", "page2", true) })
             clips.AddClipActive(trigger, 0.3f, page, shown);
         Under(GO(pages, "page1"), info, "mainInfo");
