@@ -1,7 +1,6 @@
 // Stand-in for the game's backend: serves http://127.0.0.1:PORT (first argument, 5080 by default) until killed; reads the operators' and web site's commands on standard input.
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Threading;
 
 namespace GameServer
@@ -68,7 +67,7 @@ namespace GameServer
                         return "Queue credentials last " + state.SqsLifetime;
                     case "password":
                         // A password reset on the web site.
-                        Account account = state.Accounts.FirstOrDefault(x => x.Email != "" && string.Equals(x.Email, w[1], StringComparison.OrdinalIgnoreCase));
+                        Account account = state.AccountByEmail(w[1]);
                         if (account == null || w.Length < 3) break;
                         account.Password = State.Encrypt(w[2]);
                         return "Password of " + account.Email + " reset";

@@ -433,6 +433,12 @@ namespace GameServer
             return id != null && Clubs.TryGetValue(id, out Club c) ? c : null;
         }
 
+        /// <summary>The account signed up with this email (not a Facebook-only one), whatever its case.</summary>
+        public Account AccountByEmail(string email)
+        {
+            return Accounts.FirstOrDefault(x => x.Email != "" && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
+        }
+
         public Club ClubByEmail(string email)
         {
             var a = Accounts.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase));
@@ -821,7 +827,7 @@ namespace GameServer
                 var fa = Accounts.FirstOrDefault(x => x.FacebookId == fbId) ?? NewAccount("", "", fbId);
                 return Auth(fa, "facebook");
             }
-            var a = Accounts.FirstOrDefault(x => x.Email != "" && string.Equals(x.Email, S(j, "email"), StringComparison.OrdinalIgnoreCase));
+            var a = AccountByEmail(S(j, "email"));
             if (a == null)
                 throw new ApiError(401, InvalidEmail, "invalid_request", "email");
             if (a.Password == "" || a.Password != S(j, "password"))
@@ -832,7 +838,7 @@ namespace GameServer
         /// <summary>Joins a Facebook id to the email account named by the credentials; the club answers with its figures, as the profile shows them.</summary>
         public JObject Join(JObject j)
         {
-            var a = Accounts.FirstOrDefault(x => x.Email != "" && string.Equals(x.Email, S(j, "email"), StringComparison.OrdinalIgnoreCase));
+            var a = AccountByEmail(S(j, "email"));
             if (a == null || a.Password == "" || a.Password != S(j, "password"))
                 throw new ApiError(401, WrongPass, "invalid_user_passwoard", "password");
             string fbId = FacebookIdFor(Decrypt(S(j, "socialProviderToken")), S(j, "socialProviderId"));
