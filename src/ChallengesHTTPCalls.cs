@@ -375,9 +375,8 @@ public class ChallengesHTTPCalls
 	/// <param name="onSuccess">On success.</param>
 	public static void SearchClubs(string query, System.Action<List<PChallenger>> onSuccess)
 	{
-		// The query is appended without URL encoding, so spaces or '&' in a club name change the
-		// request.
-		HTTPCall.APIGet("pclubs/search", "query=" + query, (bool success, Dictionary<string, string> headers, string body) =>
+		// The query is percent-encoded, so spaces, '&' or '+' in a club name or email stay part of it.
+		HTTPCall.APIGet("pclubs/search", "query=" + HTTPCall.UriEncode(query, true), (bool success, Dictionary<string, string> headers, string body) =>
 		{
 			if(success)
 			{

@@ -287,8 +287,9 @@ public class HTTPCall {
     }
 
     /// <summary>
-    /// Percent-encodes everything except letters, digits and "_-~.", using upper-case hex digits.
-    /// For example, "a b/c" gives "a%20b%2Fc" with encodeSlash and "a%20b/c" without it.
+    /// Percent-encodes the UTF-8 bytes of everything except ASCII letters, digits and "_-~.", using
+    /// upper-case hex digits. For example, "a b/c" gives "a%20b%2Fc" with encodeSlash and "a%20b/c"
+    /// without it, and "é" gives "%C3%A9".
     /// </summary>
     public static string UriEncode(string strInput, bool encodeSlash) {
         char[] charArray = strInput.ToCharArray();
@@ -301,7 +302,12 @@ public class HTTPCall {
                 if (ch == '/') {
                     strBuilder.Append((encodeSlash) ? "%2F" : ch.ToString());
                 } else {
-                    strBuilder.Append("%" + Convert.ToByte(ch).ToString("x2").ToUpper());
+                    // Other characters go as the bytes of their UTF-8 form; a surrogate pair is one character.
+                    int length = char.IsSurrogatePair(strInput, i) ? 2 : 1;
+                    foreach (byte b in Encoding.UTF8.GetBytes(strInput.Substring(i, length))) {
+                        strBuilder.Append("%" + b.ToString("x2").ToUpper());
+                    }
+                    i += length - 1;
                 }
             }
         }

@@ -154,6 +154,21 @@ public class ChallengeTests : GameTest
     }
 
     [Fact]
+    public void SearchingFindsAClubByAnEmailWithAPlusOrANameInAnyLetters()
+    {
+        LoginToMap();
+        NewManager("rival+fc@club.example", "secret123", "Ωμάδα Café");
+        Open(true);
+        OpenFinder();
+        foreach (string query in new[] { "rival+fc@club.example", "Café", "Ωμάδα" })
+        {
+            Type("ChallengeEmailSearch.email", query);
+            Tap("ChallengeEmailSearch.Search");
+            Assert.True(Until(() => Loaded() && Rows<ChallengeUserItem>("club").SequenceEqual(new[] { "Ωμάδα Café" })), query);
+        }
+    }
+
+    [Fact]
     public void WithNoChallengesLeftTheMedicalTeamUpgradeIsOffered()
     {
         Club me = NewManager("coach@club.example", "secret123");
