@@ -166,7 +166,7 @@ public class HTTPCall {
     }
 
     /// <summary>
-    /// Only string and int values reach the query string; other types and empty strings are
+    /// Only string and int values reach the query string; other types, nulls and empty strings are
     /// dropped. For example, {"q":"a b","n":3} gives "q=a%20b&amp;n=3". A null dictionary gives a
     /// null query, which UnauthenticatedGet sends without a "?".
     /// </summary>
@@ -178,10 +178,10 @@ public class HTTPCall {
                     param = string.Empty;
                     foreach (string s in parameters.Keys) {
                         string value = string.Empty;
-                        if (parameters[s].GetType() == typeof(string)) {
+                        if (parameters[s] is string) {
                             value = (string)parameters[s];
                         }
-                        if (parameters[s].GetType() == typeof(int)) {
+                        if (parameters[s] is int) {
                             value = ((int)parameters[s]).ToString();
                         }
 
@@ -319,9 +319,10 @@ public class HTTPCall {
     }
 
     /// <summary>
-    /// Builds a flat JSON object. Null values become "", strings are escaped and quoted, and
-    /// anything else is written unquoted using its ToString(). For example, {"id":"x","n":5} gives
-    /// {"id":"x","n":5}, and an empty dictionary gives {}.
+    /// Builds a flat JSON object. Null values become "", strings are escaped and quoted, bools are
+    /// written true or false, and anything else is written unquoted in the invariant culture (1.5,
+    /// never 1,5). For example, {"id":"x","n":5} gives {"id":"x","n":5}, and an empty dictionary
+    /// gives {}.
     /// </summary>
     public static string DicToJson(Dictionary<string,object> d) {
         string r = "{";
@@ -331,7 +332,7 @@ public class HTTPCall {
             } else {
                 if (d[s].GetType() == typeof(string)) {
                     r += string.Format("\"{0}\":\"{1}\",", JsonEscape(s), JsonEscape((string)d[s]));
-                } else { r += string.Format("\"{0}\":{1},", JsonEscape(s), d[s]); }
+                } else { r += string.Format(System.Globalization.CultureInfo.InvariantCulture, "\"{0}\":{1},", JsonEscape(s), d[s] is bool ? d[s].ToString().ToLower() : d[s]); }
             }
         }
         // Trims the trailing comma, which is present only when at least one pair was written.
