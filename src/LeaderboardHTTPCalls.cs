@@ -24,12 +24,14 @@ public class LeaderboardHTTPCalls {
                         Debug.Log(body);
                         if (onSuccess!=null)onSuccess(response);
                     } catch (Exception e) {
-                        GameManager.ShowErrorException(LanguageManager.Get("fail_leaderboard"), e, body);
+                        if (onFail != null) onFail();
+                        else GameManager.ShowErrorException(LanguageManager.Get("fail_leaderboard"), e, body);
                     }
                 } else {
-                    // Request failures and parse errors both end in an error dialog, and no caller
-                    // callback runs.
-                    GameManager.ShowError(LanguageManager.Get("fail_leaderboard"), body);
+                    // Request failures and parse errors both go to the caller's onFail, or end in
+                    // an error dialog when it gave none.
+                    if (onFail != null) onFail();
+                    else GameManager.ShowError(LanguageManager.Get("fail_leaderboard"), body);
                 }
             });
     }

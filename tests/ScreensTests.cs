@@ -99,6 +99,17 @@ public class ScreensTests : GameTest
     }
 
     [Fact]
+    public void ALeaderboardPageThatCannotLoadSaysSo()
+    {
+        LoginToMap();
+        Open<LeaderboardController>("MainMenu.LoadLeaderboard");
+        server.Stop();
+        Tap("LeaderboardDataManager.GetNextPage");
+        Assert.True(Until(() => Dialog() != null));
+        Assert.Equal(LanguageManager.Get("failed_leaderboard_records") + ": " + LanguageManager.Get("notif_fail_lb_records"), Dialog());
+    }
+
+    [Fact]
     public void ProfileShowsTheClubChangesTheEmailResetsThePasswordAndJoinsFacebook()
     {
         Club me = LoginToMap();
