@@ -340,7 +340,7 @@ public class HTTPCall {
         return r;
     }
 
-    private static string JsonEscape(string s) {
+    public static string JsonEscape(string s) {
         if (s == null) return null;
         StringBuilder sb = new StringBuilder(s.Length);
         foreach (char ch in s) {

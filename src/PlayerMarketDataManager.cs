@@ -42,7 +42,7 @@ public class PlayerMarketDataManager : DataManager<RlPlayer> {
         UpdatePlayersList(searchTerm, sorting, leagueFilter, positionFilter, priceFilter);
     }
 
-    public void UpdatePlayerList(string serachTerm, PMPriceFilter priceFilter) {
+    public void UpdatePlayerList(string searchTerm, PMPriceFilter priceFilter) {
         UpdatePlayersList(searchTerm, sorting, leagueFilter, positionFilter, priceFilter);
     }
 
@@ -120,7 +120,7 @@ public class PlayerMarketDataManager : DataManager<RlPlayer> {
         if(!string.IsNullOrEmpty(searchTerm)) {
             // The search object appears only for a non-empty term; otherwise the request carries
             // no search key at all.
-            jsonSearch = "\"search\":{\"query\":\"" + searchTerm + "\"},";
+            jsonSearch = "\"search\":{\"query\":\"" + HTTPCall.JsonEscape(searchTerm) + "\"},";
         }
 
         // filter
