@@ -51,6 +51,7 @@ public class User
                     if (!club.IsValid)
                     {
                         Debug.LogError("Club Identity is Null\n" + body);
+                        success = false;
                         if (showError)
                         {
                             GameManager.ShowErrorException(LanguageManager.Get("failed_user_refresh"), null, body, "defaultErrorMessage", null, null, "NoIdentity");
@@ -65,6 +66,7 @@ public class User
                 catch(System.ArgumentException exception)
                 {
                     Debug.LogError("Unable to parse user\n" + body);
+                    success = false;
                     if (showError)
                     {
                         GameManager.ShowErrorException(LanguageManager.Get("failed_user_refresh"), exception, body, "defaultErrorMessage", null, null, string.Empty);
@@ -76,9 +78,14 @@ public class User
                     }
                 }
 
-                ready = true;
+                // A body that does not parse or has no identity is a failure: nothing is saved or
+                // raised, and the callback gets false.
+                if (success)
+                {
+                    ready = true;
 
-                CallUserRefreshed(true, closeLoading);
+                    CallUserRefreshed(true, closeLoading);
+                }
             }
             else
             {
