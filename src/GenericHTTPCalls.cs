@@ -11,15 +11,18 @@ public class GenericHTTPCalls
             {
                 if (success)
                 {
+                    // Only a body that will not parse fails; onSuccess runs outside the try.
+                    AppHealth appHealth;
                     try
                     {
-                        AppHealth appHealth = JsonUtility.FromJson<AppHealth>(body);
-                        onSuccess(appHealth);
+                        appHealth = JsonUtility.FromJson<AppHealth>(body);
                     }
                     catch
                     {
                         onFail(body);
+                        return;
                     }
+                    onSuccess(appHealth);
                 }
                 else
                 {
