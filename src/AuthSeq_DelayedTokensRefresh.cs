@@ -37,7 +37,8 @@ public class AuthSeq_DelayedTokensRefresh : AuthSequence
         //Got valid date
         if (sqsDate != new DateTime() || fbTime != new DateTime())
         {
-            DateTime soonTime = sqsDate.CompareTo(fbTime) > 0 ? fbTime : sqsDate;
+            // The earlier of the dates that are set; a default one means "no date" and is skipped.
+            DateTime soonTime = sqsDate == new DateTime() || fbTime != new DateTime() && sqsDate.CompareTo(fbTime) > 0 ? fbTime : sqsDate;
 
             // Fires ten minutes before the earlier expiry, and never sooner than 3 s. Example:
             // expiry in 30 min gives 1200 s.
