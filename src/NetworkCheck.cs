@@ -20,8 +20,8 @@ public class NetworkCheck : MonoBehaviour
         {
             var oldValue = _hasConnection;
             _hasConnection = value;
-            // Getting a connection back ends offline mode by itself.
-            if (value)
+            // Getting a connection back ends offline mode by itself; staying connected keeps it.
+            if (value && !oldValue)
                 workOffline = false;
             if(oldValue != value && onStatusChanged != null)
             {
