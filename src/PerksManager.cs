@@ -62,8 +62,9 @@ public class PerksManager : MonoBehaviour {
     }
 
     private void SortPerks(PPerkList unsortedPerks) {
-        // Rebuilt from scratch each time, so levels missing from the list leave null cells.
-        perksAll = new PPerk[EnumsHelper.Count<Perks>(), 6];
+        // Rebuilt from scratch each time, so levels missing from the list leave null cells. The
+        // table replaces perksAll only once every perk is in.
+        PPerk[,] sorted = new PPerk[EnumsHelper.Count<Perks>(), 6];
 
         foreach (PPerk perk in unsortedPerks.pPerks) {
             Perks? perkType = EnumsHelper.TryParse<Perks>(perk.type);
@@ -73,11 +74,12 @@ public class PerksManager : MonoBehaviour {
 
                 // Level 1 goes to index 0; a level outside 1..6 throws, which in Initialise sends
                 // control to the cache fallback.
-                perksAll[(int)perkType, perk.level - 1] = perk;
+                sorted[(int)perkType, perk.level - 1] = perk;
             } else {
                 Debug.LogError("Unable to parse Perk " + perk.type);
             }
         }
+        perksAll = sorted;
     }
 
     /// <summary>
