@@ -59,11 +59,10 @@ public class ChallengesResultsController : MonoBehaviour
 
         if (index < 0)
         {
-            // Bounds come from thisClub's default team while the player is taken from the shown
-            // club, so both teams are assumed to have the same length.
-            index = challenge.thisClub.pClub.GetDefaultTeam().pPlayers.Length - 1;
+            // Bounds come from the shown club's default team, the team the player is taken from.
+            index = club.GetDefaultTeam().pPlayers.Length - 1;
         }
-        else if (index >= challenge.thisClub.pClub.GetDefaultTeam().pPlayers.Length)
+        else if (index >= club.GetDefaultTeam().pPlayers.Length)
         {
             index = 0;
         }

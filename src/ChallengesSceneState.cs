@@ -302,7 +302,7 @@ public class ChallengesSceneState : MonoBehaviour
 					}
 					else
 					{
-						controller.resultsController.PointsRecordClicked(currentChallenge.thisClub.pClub, currentChallenge, winnings, winnings == null, breakPlayer, resultsIndex);
+						controller.resultsController.PointsRecordClicked(myTeamClub, currentChallenge, winnings, winnings == null, breakPlayer, resultsIndex);
 						ShowViewState(ChallengeViewState.ResultsBreakdown);
 					}
 				}

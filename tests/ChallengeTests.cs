@@ -265,6 +265,38 @@ public class ChallengeTests : GameTest
     }
 
     [Fact]
+    public void TheOpponentsBreakdownPagesItsOwnBiggerSquadAndReturnsFromTheShop()
+    {
+        Club me = LoginToMap();
+        Club rival = Rival();
+        lock (State.Sync)
+        {
+            rival.PerkLevels[2] = 2;
+            rival.Team.Slots[13] = State.Players.First(p => p.CoinsPrice == 0 && !rival.Team.Slots.ContainsValue(p.Id)).Id;
+            State.CreateChallenge(me, rival, true);
+        }
+        Func<int, string> name = slot => State.PlayerById(rival.Team.Slots[slot]).First + " " + State.PlayerById(rival.Team.Slots[slot]).Last;
+        Open(false);
+        Tap("ChallengeItem.OnClick");
+        Assert.True(Until(() => Shows("resultsList") && Loaded()));
+        Tap("ChallengesResultsList.ShowBreakdown false");
+        Tap("ChallengesResultsRecord#0.OnClick");
+        var breakdown = Find<ChallengesResultsBreakdown>();
+        Tap("ChallengesResultsBreakdown.IndexChange -1");
+        Assert.Equal(name(13), breakdown.playerName.text);
+
+        Tap("ProfileBar.CoinsClicked");
+        Assert.True(Until(() => SceneName == "Shop" && Loaded()));
+        Run("back");
+        Assert.True(Until(() => SceneName == "Challenges" && Shows("resultsBreakdown") && Loaded()));
+        breakdown = Find<ChallengesResultsBreakdown>();
+        Assert.Equal(name(13), breakdown.playerName.text);
+        Assert.True(Field<GameObject>(breakdown, "teamPointerRight").activeSelf);
+        Tap("ChallengesResultsBreakdown.IndexChange 1");
+        Assert.Equal(name(1), breakdown.playerName.text);
+    }
+
+    [Fact]
     public void ClaimingWinningsShowsTheWinOrDrawAnimationAndPaysTheClub()
     {
         Club me = LoginToMap();
