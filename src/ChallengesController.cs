@@ -226,13 +226,16 @@ public class ChallengesController : SceneController {
     private void ShowOppositionTeam(PChallenger challenger)
     {
         // The club is fetched only when no team data is present. The result is copied into
-        // challenger.club, so that must already be non-null.
+        // challenger.club, or becomes it when the entry has no club yet.
         if(challenger.club == null || challenger.club.pTeams == null || challenger.club.pTeams.Count == 0)
         {
             GameManager.ShowLoading();
             ChallengesHTTPCalls.GetClub(challenger.pClubId, tempClub =>
             {
-                challenger.club.CopyOver(tempClub);
+                if(challenger.club == null)
+                    challenger.club = tempClub;
+                else
+                    challenger.club.CopyOver(tempClub);
                 ShowOppositionTeam(challenger.club);
                 GameManager.CloseLoading();
             });
