@@ -60,6 +60,8 @@ public class PlayerInformation : MonoBehaviour {
         }
 
         rlPlayer = player;
+        // Selling a purchased market player sells this one, never a team player shown before.
+        pPlayer = new PPlayer { rlPlayer = player };
 
         modLevel = TeamModificationLevel.NoModifcation;
 
@@ -160,8 +162,8 @@ public class PlayerInformation : MonoBehaviour {
     }
 
     /// <summary>
-    /// pPlayer is set only by the team SetPlayer overload, so sell and captain are meant for team
-    /// players.
+    /// pPlayer is the team player, or for a market player a wrapper around it; captain is meant for
+    /// team players.
     /// </summary>
     public void SellPlayer() {
         MasterSoundController.instance.PlayClick();

@@ -239,6 +239,31 @@ public class TeamTests : GameTest
         Assert.Equal(100000000 + first.Price / 2 + second.Price / 2, club.Money);
     }
 
+    [Fact]
+    public void APlayerBoughtOnAnotherDeviceIsTheOneSoldFromTheMarket()
+    {
+        Club club = ToTeam(arrange: c => c.Team.Slots.Remove(4));
+        Player viewed = State.PlayerById(club.Team.Slots[3]);
+        Player bought = State.Players.First(p => p.Position == viewed.Position && p.CoinsPrice == 0 && !club.Team.Slots.ContainsValue(p.Id));
+
+        Slot(4).OnClick();
+        Rows();
+        After(() => Tap("PlayerMarketSearchField.OnEndEdit " + viewed.First + " " + viewed.Last));
+        Find<PlayerRecord>().OnClick();
+        Assert.True(Until(() => Shows("sellPlayer") && !Loading));
+        Run("back");
+        lock (State.Sync) club.Team.Slots[4] = bought.Id;
+        After(() => Tap("PlayerMarketSearchField.OnEndEdit " + bought.First + " " + bought.Last));
+        Find<PlayerRecord>().OnClick();
+        Assert.True(Until(() => Shows("sellPlayer") && !Loading));
+        Tap("PlayerInformation.SellPlayer");
+        Assert.True(Until(() => Dialog() != null));
+        Tap("NotificationPanel.CloseMain");
+
+        Assert.True(Until(() => SceneName == "TeamSelect" && !Loading && !club.Team.Slots.ContainsKey(4)));
+        Assert.Equal(viewed.Id, club.Team.Slots[3]);
+    }
+
     /// <summary>Drags a slot's player onto another slot with one finger, as the device does.</summary>
     static void Drag(int from, int to) { Run("drag " + Spec(Slot(from)) + " " + Spec(Slot(to))); }
 
