@@ -193,6 +193,8 @@ public class PlayerPlaceholder : MonoBehaviour
                 playerDollarPrice.text = string.Empty;
                 pPosition.gameObject.SetActive(false);
                 captain.gameObject.SetActive(false);
+                soldTag.SetActive(false);
+                dollarPrice.SetActive(true);
                 coinPrice.SetActive(false);
                 doubleSidedPrice.SetActive(false);
                 singleSidedPrice.SetActive(true);

@@ -54,6 +54,7 @@ public class TeamTests : GameTest
         foreach (var kv in club.Team.Slots)
             Assert.Equal(State.PlayerById(kv.Value).Last, Slot(kv.Key).playerName.text);
         Assert.True(Slot(13).locked);
+        Assert.False(Slot(13).soldTag.activeSelf);
         Assert.Equal(club.Transfers.ToString(), Field<Text>(Find<TeamView>(), "transfersValue").text);
         Assert.Equal(club.Subs.ToString(), Field<Text>(Find<TeamView>(), "subsValue").text);
         Assert.True(Shows("transfersValue") && Shows("subsValue"));
