@@ -37,8 +37,8 @@ public class PlayerUI : MonoBehaviour
 
     public void Initialise(RlPlayer rlPlayer)
     {
-        // Every call clones the current material, so each portrait recolours only itself, and each
-        // call makes a new copy.
+        // The first call clones the current material, so each portrait recolours only itself; later
+        // calls reuse that copy.
         InitMaterial();
         // With onlyKit set, only the kit texture is set. Hair, facial hair and skin are left
         // untouched.
@@ -147,6 +147,8 @@ public class PlayerUI : MonoBehaviour
 
     private void InitMaterial()
     {
+        if (mat)
+            return;
         mat = Instantiate(image.material);        
         image.material = mat;
     }

@@ -279,8 +279,10 @@ public class TeamTests : GameTest
         Club club = ToTeam(arrange: c => c.Subs = 1);
         string two = club.Team.Slots[2], three = club.Team.Slots[3], six = club.Team.Slots[6], bench = club.Team.Slots[12];
 
+        Material portrait = Slot(3).portrait.GetComponent<Image>().material;
         Drag(2, 3);
         Assert.True(Until(() => Slot(3).pPlayer.rlPlayer.id == two && !Loading));
+        Assert.Same(portrait, Slot(3).portrait.GetComponent<Image>().material);
         Assert.Equal(three, club.Team.Slots[2]);
         Assert.Equal(1, club.Subs);
 
