@@ -325,7 +325,8 @@ public class ProfileController : SceneController {
 
 	public void ConnectFacebook()
 	{
-		// The failure callback does nothing, so on failure the loading overlay is not closed here.
+		// A failed link to the server has already shown its error; any other failure shows one
+		// here. Either way the loading overlay is closed.
 		GameManager.ShowLoadingWithoutSafety();
 
 		FacebookConnect.Connect(() => {
@@ -333,7 +334,10 @@ public class ProfileController : SceneController {
 			GameManager.CloseLoading();
 		},
 		(failReason) => {
-			//ignore
+			if(failReason == "connection_fail")
+				GameManager.CloseLoading();
+			else
+				GameManager.ShowErrorException(LanguageManager.Get("failed_fb_join"), null, failReason);
 		});
 	}
 }

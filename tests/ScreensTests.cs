@@ -127,6 +127,18 @@ public class ScreensTests : GameTest
     }
 
     [Fact]
+    public void AFacebookErrorOnTheProfileSaysSo()
+    {
+        Environment.SetEnvironmentVariable("FB_LOGIN_ERROR", "Facebook is unreachable");
+        LoginToMap();
+        Open<ProfileController>("ProfileBar.ProfileClicked");
+
+        Tap("ProfileController.ConnectFacebook");
+        Assert.True(Until(() => Dialog() != null && !GameManager.instance.loadingPanel.gameObject.activeSelf));
+        Assert.Equal(LanguageManager.Get("failed_fb_join") + ": " + LanguageManager.Get("default_error_message"), Dialog());
+    }
+
+    [Fact]
     public void ProfileRefusesAnInvalidEmail()
     {
         Club me = LoginToMap();
