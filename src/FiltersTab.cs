@@ -103,6 +103,9 @@ public class FiltersTab : MonoBehaviour {
     #region DRAGABLE MENU
 
     public void OnPointerDown (BaseEventData eventData) {
+        // A running open or close stops once the tray is held, as in Close.
+        if(coroutine != null)
+        StopCoroutine(coroutine);
         dragging = true;
         // Samples with a null camera, which fits a screen-space overlay canvas.
         RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, Input.mousePosition, null, out prevMousePos);
