@@ -340,7 +340,7 @@ public class WheelMiniGameController : SceneController {
                         GameManager.ShowMessage(LanguageManager.Get("thank_you"), LanguageManager.Get("notif_bought_spins_A"), LanguageManager.Get("continue"));
                     }
                     catch(System.Exception e) {
-                        user.club.remainingWheelSpins += 3;
+                        user.club.remainingWheelSpins += 2;
                         
                         GameManager.ShowErrorException(LanguageManager.Get("thank_you"), e, body, LanguageManager.Get("notif_bought_spins_A"));
                     }
@@ -374,7 +374,7 @@ public class WheelMiniGameController : SceneController {
                         GameManager.ShowMessage(LanguageManager.Get("thank_you"), LanguageManager.Get("notif_bought_spins_B"), LanguageManager.Get("continue"));
                     }
                     catch(System.Exception e) {
-                        user.club.remainingWheelSpins += 8;
+                        user.club.remainingWheelSpins += 5;
 
                         GameManager.ShowErrorException(LanguageManager.Get("thank_you"), e, body, LanguageManager.Get("notif_bought_spins_B"));
                     }
