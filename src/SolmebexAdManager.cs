@@ -42,7 +42,7 @@ public class SolmebexAdManager : MonoBehaviour
 	/// </summary>
 	IEnumerator Start ()
 	{
-		while (!GameManager.instance.user.ready)
+		while (GameManager.instance.user == null || !GameManager.instance.user.ready)
 			yield return null;
 		
 		if (ShowAds ()){

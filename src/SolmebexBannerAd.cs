@@ -116,6 +116,8 @@ public class SolmebexBannerAd : MonoBehaviour {
 	private void HandleAdFailedLoad (object sender, AdFailedToLoadEventArgs eventArgs)
 	{
 		Debug.LogError ("Failed to load Banner Ad\n" + eventArgs.Message);
+		if (bannerView != null)
+			bannerView.Destroy ();
 		bannerView = null;
 
 		if (onFailedToLoad != null)

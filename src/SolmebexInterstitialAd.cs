@@ -60,6 +60,9 @@ public class SolmebexInterstitialAd : MonoBehaviour {
 		if (interstitialAd == null || !interstitialAd.IsLoaded ()) {
 			this.onFailedToLoad = onFailedToLoad;
 			this.onSuccessLoaded = onSuccessLoaded;
+			// An ad still loading is dropped with its handlers before the new one replaces it.
+			if (interstitialAd != null)
+				interstitialAd.Destroy ();
 			InitInterstitialView ();
 
 			// Create an empty ad request.
