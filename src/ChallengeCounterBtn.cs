@@ -73,7 +73,7 @@ public class ChallengeCounterBtn : MonoBehaviour
                 }
                 else
                 {
-                    if (countDown.TotalSeconds > 0)
+                    if (!TimeSpan.TryParse(challenge.timeRemainingForCounterChallenge, out countDown))
                         Debug.Log("Unable to Parse Countdown: " + challenge.timeRemainingForCounterChallenge);
                     DisableTimer(LanguageManager.Get("not_countered"));
                     show = false;
