@@ -31,6 +31,8 @@ public class AboutSceneController : SceneController
 	/// </summary>
 	IEnumerator OpenFacebookPage ()
 	{
+		// A pause before this attempt does not count.
+		leftApp = false;
 		SolmebexUtilities.OpenURL ("fb://page/" + PageId);
 
 		yield return new WaitForSeconds (1);
