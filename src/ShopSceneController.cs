@@ -96,7 +96,7 @@ public class ShopSceneController : SceneController
     }
 
     /// <summary>
-    /// Every existing row goes back to the pool and is hidden first, so a refresh after a purchase
+    /// Every row on show goes back to the pool and is hidden first, so a refresh after a purchase
     /// does not duplicate entries.
     /// </summary>
     private void SetupShopItems()
@@ -104,7 +104,7 @@ public class ShopSceneController : SceneController
         foreach (Transform child in container)
         {
             var item = child.GetComponent<ShopItem>();
-            if (item)
+            if (item && item.gameObject.activeSelf)
             {
                 unusedShopItems.Add(item);
                 item.gameObject.SetActive(false);
