@@ -46,9 +46,11 @@ public class PlayerInfoMain : MonoBehaviour {
             return;
         }
         DateTime dobTime = new DateTime();
-        // If the date does not parse, the previous dob text stays on screen.
+        // A date that does not parse shows a dash, not the previous player's date.
         if (DateTime.TryParse(player.DOB, out dobTime)) {
             dob.text = dobTime.ToString("dd MMM yyyy").ToUpper();
+        } else {
+            dob.text = "-";
         }
         nationality.text = player.nationality.ToUpper();
         shirtNum.text = player.shirtNumber.ToString();
