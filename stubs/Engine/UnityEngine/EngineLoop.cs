@@ -23,7 +23,7 @@ namespace UnityEngine
             public readonly List<Component> added = new List<Component>();
         }
 
-        class Timer { public float at; public Action action; }
+        class Timer { public float at; public Action action; public MonoBehaviour owner; public string method; }
 
         public const float FrameSeconds = 1f / 60f;
         internal static BuildContext building;
@@ -366,7 +366,12 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            After(delay, () => { if (!target.destroyed) Message(target, method); });
+            timers.Add(new Timer { at = time + delay, owner = target, method = method, action = () => { if (!target.destroyed) Message(target, method); } });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour target, string method)
+        {
+            timers.RemoveAll(t => t.owner == (object)target && t.method == method);
         }
 
         /// <summary>Runs an action after the given game seconds (the Animator's clip events use it).</summary>
