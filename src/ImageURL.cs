@@ -19,7 +19,8 @@ public class ImageURL : MonoBehaviour {
 
 	private void OnEnable(){
 		// Reloads the last picture when re-enabled, since a coroutine stops when its object is
-		// disabled.
+		// disabled; a load cut off that way no longer counts as running.
+		loadingImage = false;
 		if (initOnEnable && pPic != null && !string.IsNullOrEmpty (pPic.url)) {
 			Initialise (pPic);
 		}
@@ -81,10 +82,12 @@ public class ImageURL : MonoBehaviour {
 			WWW www = new WWW (url);
 			yield return www;
 			if (string.IsNullOrEmpty (www.error)) {
-				Sprite sprite = Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (0f, 0f));
+				// Each read of www.texture makes a new texture, so it is read once.
+				Texture2D texture = www.texture;
+				Sprite sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0f, 0f));
 				onComplete (sprite);
 				if (save) {
-					ImageDownloads.AddImage (www.texture, url);
+					ImageDownloads.AddImage (texture, url);
 				}
 			} else {
 				onComplete (null);

@@ -262,4 +262,16 @@ public class ScreensTests : GameTest
         Assert.False(Until(() => Shows("Step1"), 1));
         Assert.True(TutorialManager.instance.IsCompleted(SolmebexScenes.Profile, NavigationState.Default, false));
     }
+
+    [Fact]
+    public void NewsPicturesStillLoadingWhenTheFixturesTabHidesThemLoadWhenTheNewsTabIsBack()
+    {
+        LoginToMap();
+        Tap("MainMenu.LoadFootballInfo");
+        Func<Image[]> pics = () => Find<FootballInfoSceneController>().GetComponentsInChildren<NewsfeedItemPic>().Select(n => Field<ImageURL>(n, "pic").GetComponent<Image>()).ToArray();
+        Assert.True(Until(() => Find<FootballInfoSceneController>() != null && pics().Length > 0));
+        Tap("FootballInfoSceneController.FixturesClicked");
+        Tap("FootballInfoSceneController.NewsFeedClicked");
+        Assert.True(Until(() => pics().All(p => p.sprite != null), 5));
+    }
 }
