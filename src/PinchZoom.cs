@@ -92,17 +92,17 @@ public class PinchZoom : MonoBehaviour {
         float percentBounceBack = 0;
         //left, right bounds
         if (camTopRight.x > mapTopRight.x) {
-            percentBounceBack = Mathf.Clamp01(1f - (camTopRight.x - mapTopRight.x) / bouncePadding.x);
+            percentBounceBack = Mathf.Clamp01((camTopRight.x - mapTopRight.x) / bouncePadding.x);
         }
         if (camBotLeft.x < mapBotLeft.x) {
-            percentBounceBack = Mathf.Clamp01(1f - (mapBotLeft.x - camBotLeft.x) / bouncePadding.x);
+            percentBounceBack = Mathf.Clamp01((mapBotLeft.x - camBotLeft.x) / bouncePadding.x);
         }
         //top, bot bounds
         if (camTopRight.y > mapTopRight.y) {
-            percentBounceBack = Mathf.Clamp01(1f - (camTopRight.y - mapTopRight.y) / bouncePadding.y);
+            percentBounceBack = Mathf.Clamp01((camTopRight.y - mapTopRight.y) / bouncePadding.y);
         }
         if (camBotLeft.y < mapBotLeft.y) {
-            percentBounceBack = Mathf.Clamp01(1f - (mapBotLeft.y - camBotLeft.y) / bouncePadding.y);
+            percentBounceBack = Mathf.Clamp01((mapBotLeft.y - camBotLeft.y) / bouncePadding.y);
         }
 
         return elasticCurve.Evaluate(percentBounceBack);

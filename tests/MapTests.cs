@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ExtensionMethods;
 using GameServer;
 using TMPro;
 using UnityEngine;
@@ -264,5 +265,20 @@ public class MapTests : GameTest
         }
         Assert.True(Until(() => cam.orthographicSize == zoom.maxZoom, 3), "zoomed in to the closest");
         Assert.True(inside());
+    }
+
+    [Fact]
+    public void DraggingPastThePaddedEdgeSlowsTheMapDownShortOfTheHardEdge()
+    {
+        ToMap();
+        Camera cam = Camera.main;
+        PinchZoom zoom = cam.GetComponent<PinchZoom>();
+        float hardEdge = 10 - cam.orthographicSize * cam.aspect, furthest = 0;
+        PinchZoom.onZoomedOrMoved += () => furthest = Math.Max(furthest, zoom.map.position.x - cam.transform.position.x);
+        Vector3 from = cam.WorldToScreenPoint(Find<InputHandler>().transform.position);
+
+        Run("drag InputHandler " + (from.x + (hardEdge + 3) / cam.UnitsPerPixel()) + "," + from.y);
+        Assert.InRange(furthest, hardEdge - zoom.bouncePadding.x, hardEdge - zoom.bouncePadding.x / 2);
+        Assert.True(Until(() => Math.Abs(zoom.map.position.x - cam.transform.position.x - (hardEdge - zoom.bouncePadding.x)) < 0.001f, 1), "springs back");
     }
 }
