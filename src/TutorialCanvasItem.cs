@@ -13,6 +13,8 @@ public class TutorialCanvasItem : MonoBehaviour {
     protected const float InitialDelay = 0.5f;
 
     public void Show(bool show) {
+        // A delayed Next still queued from an earlier Show is dropped.
+        CancelInvoke("Next");
         HideAllTextBoxes();
         if (show) {
             ShowNextDelayed();

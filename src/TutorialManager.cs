@@ -47,13 +47,14 @@ public class TutorialManager : MonoBehaviour{
 	}
 
 	private void Awake(){
-		// A duplicate destroys its own object, but Show(false) below still runs on it and touches
-		// the shared tint and input state.
+		// A duplicate destroys its own object and stops there, leaving the shared tint and input
+		// state alone.
 		if (!_instance) {
 			_instance = this;
 			DontDestroyOnLoad (gameObject);
 		}else if(_instance != this){
 			Destroy(this.gameObject);
+			return;
 		}
 		// Starts hidden, which also re-enables input and fades the tint out.
 		Show(false);
@@ -150,9 +151,8 @@ public class TutorialManager : MonoBehaviour{
 
 	public void CompletedCurrentTutorial(){
 		if (currentTutorial != null) {
-			// The duplicate check ignores isPreSetup, so completing one variant of a screen keeps
-			// the other variant from ever being recorded.
-			if(completedTutorials.list.Find (temp => temp.scene == currentTutorial.scene && temp.state == currentTutorial.state) == null){
+			// The pre-setup and post-setup variants of a screen are recorded apart.
+			if(completedTutorials.list.Find (temp => temp.scene == currentTutorial.scene && temp.state == currentTutorial.state && temp.isPreSetup == currentTutorial.isPreSetup) == null){
 				completedTutorials.list.Add (new TutorialScreenDictSerializable (currentTutorial.scene, currentTutorial.state, currentTutorial.isPreSetup));
 				SaveCompletedTutorials ();
 			}else{

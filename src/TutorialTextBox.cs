@@ -44,7 +44,10 @@ public class TutorialTextBox : MonoBehaviour {
 		if (coroutine != null) {
 			StopCoroutine (coroutine);
 		}
-		coroutine = StartCoroutine (FadeOutCR());
+		// An inactive object cannot start coroutines, so fade out is skipped when already hidden.
+		if (gameObject.activeInHierarchy) {
+			coroutine = StartCoroutine (FadeOutCR());
+		}
 	}
 
 	private IEnumerator FadeInCR(){

@@ -264,6 +264,36 @@ public class ScreensTests : GameTest
     }
 
     [Fact]
+    public void ATutorialSkippedBeforeItsFirstStepStaysHiddenAndTheOneAfterSetupIsRecordedApart()
+    {
+        Club club = NewManager("coach@club.example", "secret123");
+        lock (State.Sync) club.SetupFinished = false;
+        BootToLogin();
+        LoginWithEmail("coach@club.example", "secret123");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "team setup");
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => Find<TutorialCanvasItem>() != null), "the tutorial before setup");
+        Tap("TutorialManager.CloseTutorial");
+        Tap("NotificationPanel.CloseSecondary");
+        Assert.False(Until(() => Shows("Step1"), 1));
+
+        Tap("ProfileBar.BackClicked");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput));
+        Tap("TeamSelectionController.FinishSetup");
+        Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => Shows("Step1")), "the tutorial after setup");
+        Tap("TutorialManager.CloseTutorial");
+        Tap("NotificationPanel.CloseSecondary");
+        Assert.True(Until(() => !Shows("Step1") && GameManager.allowInput));
+        Tap("ProfileBar.HomeClicked");
+        Assert.True(Until(() => SceneName == "Map" && GameManager.allowInput));
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => SceneName == "Settings"));
+        Assert.False(Until(() => Shows("Step1"), 1));
+    }
+
+    [Fact]
     public void NewsPicturesStillLoadingWhenTheFixturesTabHidesThemLoadWhenTheNewsTabIsBack()
     {
         LoginToMap();

@@ -101,7 +101,8 @@ public static partial class SceneList
         On(Add<Button>(GO(list, "button")).onClick, list, "Toggle");
     }
 
-    /// <summary>A help screen for each screen the help job visits, and a two-step tutorial for the screens after the Map.</summary>
+    /// <summary>A help screen for each screen the help job visits, and a two-step tutorial for the screens after the Map (for
+    /// Settings also before the club's setup is finished).</summary>
     static GameObject HelpAndTutorialPrefab()
     {
         var tutorials = Fill(Make<TutorialManager>("HelpAndTutorial"));
@@ -122,6 +123,8 @@ public static partial class SceneList
                 tutorial.textBoxSequence.Add(box);
             }
             Get<List<TutorialScreenDict>>(tutorials, "tutorials").Add(new TutorialScreenDict(scene, NavigationState.Default, false, tutorial));
+            if (scene == SolmebexScenes.Settings)
+                Get<List<TutorialScreenDict>>(tutorials, "tutorials").Add(new TutorialScreenDict(scene, NavigationState.Default, true, tutorial));
         }
         return tutorials.gameObject;
     }
