@@ -41,6 +41,8 @@ public class CanvasGroupFadeAnim : MonoBehaviour {
         }
         //Set the Gameobject active and start the fade
         gameObject.SetActive (true);
+        // A fade still running is stopped first, so a fade out cannot hide the panel afterwards.
+        StopAllCoroutines ();
         // The coroutine can only start once the object is active, so SetActive must come first.
         StartCoroutine (C_FadeIn (onComplete));
     }
@@ -60,6 +62,7 @@ public class CanvasGroupFadeAnim : MonoBehaviour {
         //If active then begin the fade
         if (gameObject.activeInHierarchy)
         {
+            StopAllCoroutines ();
             StartCoroutine (C_FadeOut (onComplete));
         }
         else

@@ -104,6 +104,21 @@ public class SignInTests : GameTest
     }
 
     [Fact]
+    public void BackFromTheEmailPanelAtOnceShowsTheLoginPanel()
+    {
+        BootToLogin();
+        CanvasGroup login = GameObject.Find("primaryLogin").GetComponent<CanvasGroup>();
+        Assert.True(Until(() => login.alpha == 1));
+        Tap("LandingPagePanels.ShowManualLogin");
+        Run("wait 0.05");
+        Tap("LandingPagePanels.ShowPrimaryLogin");
+
+        Run("wait 1");
+        Assert.True(Shows("primaryLogin") && !Shows("manualLogin"));
+        Assert.Equal(1, login.alpha);
+    }
+
+    [Fact]
     public void AWrongPasswordShowsTheServersError()
     {
         NewManager("coach@club.example", "secret123");
