@@ -167,6 +167,9 @@ public class NavigationManager : MonoBehaviour
 
     private void Start()
     {
+        // A copy being destroyed adds no handlers, as OnDestroy removes none for it.
+        if (isDestroying)
+            return;
         ProfileBar.onBackClicked += BackLocal;
         ProfileBar.onHomeClicked += ToHome;
         SceneManager.sceneLoaded += SceneLoaded;
@@ -259,8 +262,9 @@ public class NavigationManager : MonoBehaviour
         MasterSoundController.instance.PlayClick();
         prevPages.Clear();
 
-        // History is cleared before loading so Back from home has nothing to pop.
-        LoadScene(homeItem.scene);
+        // History is cleared before loading so Back from home has nothing to pop. The home state is
+        // passed so a page of another state in the home scene does not count as home being loaded.
+        LoadScene(homeItem.scene, homeItem.state);
         current = null;
     }
 
@@ -510,7 +514,8 @@ public class NavigationManager : MonoBehaviour
         if (temp != null)
             temp.page = navItem.page;
 
-        if (current.IsEqual(navItem))
+        // Compared from navItem, so a null current (home showing) matches nothing.
+        if (navItem.IsEqual(current))
             current.page = navItem.page;
     }
 
@@ -546,7 +551,9 @@ public class NavigationManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (GameManager.exists && !isDestroying)
+        // Also while GameManager is being deleted (logout), else the static events keep calling
+        // this destroyed manager.
+        if (!isDestroying)
         {
             ProfileBar.onBackClicked -= BackLocal;
             ProfileBar.onHomeClicked -= ToHome;

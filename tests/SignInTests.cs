@@ -166,6 +166,24 @@ public class SignInTests : GameTest
     }
 
     [Fact]
+    public void LoggedInAgainAfterLoggingOutFromTheProfileBackLeavesTheTeamForTheMap()
+    {
+        LoginToMap();
+        GameManager.instance.LoadUserProfile();
+        Assert.True(Until(() => SceneName == "Profile"));
+        Tap("ProfileController.LogOut");
+        Tap("NotificationPanel.CloseMain");
+        Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
+        LoginWithEmail("coach@club.example", "secret123");
+        Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput), "map");
+
+        Tap("MainMenu.LoadTeamManagement");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput));
+        Tap("ProfileBar.BackClicked");
+        Assert.True(Until(() => SceneName == "Map"));
+    }
+
+    [Fact]
     public void ForgotPasswordOpensItsPage()
     {
         BootToLogin();
@@ -225,6 +243,28 @@ public class SignInTests : GameTest
         Tap("NotificationPanel.CloseMain");
         Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
         Assert.False(File.Exists(Path.Combine(dataDir, "logo.pmb")));
+    }
+
+    [Fact]
+    public void LoggedInAgainAfterARefreshLoggedOutBackLeavesAPlayersPageForTheTeam()
+    {
+        Backend("sqs-lifetime 840");
+        LoginToMap();
+        Backend("password coach@club.example changed1");
+        AwayFor(60);
+        Assert.True(Until(() => Dialog() != null));
+        Tap("NotificationPanel.CloseMain");
+        Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
+
+        LoginWithEmail("coach@club.example", "changed1");
+        Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput), "map");
+        Tap("MainMenu.LoadTeamManagement");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf && Find<PlayerPlaceholder>() != null));
+        Tap("PlayerPlaceholder#1.OnClick");
+        Assert.True(Until(() => NavigationManager.CurrentNavItem().state == NavigationState.Player_Info && GameManager.allowInput));
+        Tap("ProfileBar.BackClicked");
+        Assert.False(Until(() => SceneName != "TeamSelect", 2));
+        Assert.Equal(NavigationState.Default, NavigationManager.CurrentNavItem().state);
     }
 
     [Fact]
