@@ -23,9 +23,6 @@ public class CanvasCameraSetter : MonoBehaviour {
 
     void OnDestroy()
     {
-        if(GameManager.exists)
-        {
-            SceneManager.sceneLoaded -= SceneLoaded;
-        }
+        SceneManager.sceneLoaded -= SceneLoaded;
     }
 }

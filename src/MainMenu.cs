@@ -41,9 +41,7 @@ public class MainMenu : MonoBehaviour
 
     void OnDestroy()
     {
-        // Only unsubscribes while GameManager still exists.
-        if(GameManager.exists)
-            SceneManager.sceneLoaded -= SceneLoaded;
+        SceneManager.sceneLoaded -= SceneLoaded;
     }
 
     public void Toggle()

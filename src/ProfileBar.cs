@@ -284,6 +284,7 @@ public class ProfileBar : MonoBehaviour
     void OnDestroy()
 	{
 		User.UserRefreshed -= SyncWithUser;
+		SceneManager.sceneLoaded -= SceneLoaded;
     }
 
 	public void BounceUpgradeBtn(bool bounce)

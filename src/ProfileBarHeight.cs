@@ -23,8 +23,6 @@ public class ProfileBarHeight : MonoBehaviour
 
     void OnDisable()
     {
-        // Unsubscribes only while GameManager exists.
-        if (GameManager.exists)
-            ProfileBar.onBarHeightChanged -= SetHeight;
+        ProfileBar.onBarHeightChanged -= SetHeight;
     }
 }
