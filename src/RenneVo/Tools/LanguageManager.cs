@@ -232,8 +232,8 @@ namespace RenneVo.Tools
 				langRef = new Dictionary<string, string>();
 				for (int i = 0; i < data.items.Count; i++)
 				{
-					// Add throws on a duplicate key in the file, leaving langRef partly filled.
-					langRef.Add(data.items[i].key, data.items[i].value);
+					// A key that comes twice in the file keeps its last value.
+					langRef[data.items[i].key] = data.items[i].value;
 				}
 			}
 

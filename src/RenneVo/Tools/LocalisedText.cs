@@ -43,9 +43,9 @@ namespace RenneVo.Tools
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			// Disabled components miss language changes, but Start or re-enable refreshes them
-			// only through Start once; re-enabling alone does not rewrite.
+			// Disabled components miss language changes, so re-enabling rewrites the text too.
 			LanguageManager.onLanguageChanged += ReWriteText;
+			ReWriteText();
 		}
 
 		protected override void OnDisable()

@@ -54,9 +54,10 @@ namespace RenneVo.Tools
 
 		protected void OnEnable()
 		{
-			// Subscribed only while enabled; a language change while disabled is not applied on
+			// Subscribed only while enabled; a language change while disabled is applied on
 			// re-enable.
 			LanguageManager.onLanguageChanged += ReWriteText;
+			ReWriteText();
 		}
 
 		protected void OnDisable()
