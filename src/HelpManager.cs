@@ -27,13 +27,15 @@ public class HelpManager : MonoBehaviour {
     }
 
     void Awake() {
-        // The first instance survives scene loads; any later duplicate destroys itself.
+        // The first instance survives scene loads; any later duplicate destroys itself and stops
+        // there, so the help showing is left alone.
         if (!_instance) {
             _instance = this;
             DontDestroyOnLoad(gameObject);
         } else {
             if (_instance != this) {
                 Destroy(gameObject);
+                return;
             }
         }
 

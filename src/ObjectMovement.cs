@@ -50,7 +50,7 @@ public class ObjectMovement : MonoBehaviour {
     private float moveOnCorner = 0.1f;
 
     [SerializeField]
-    private AnimationCurve cornerEaseIn = AnimationCurve.EaseInOut(0f, 1f, 1f, 0.2f);
+    private AnimationCurve cornerEaseIn = AnimationCurve.EaseInOut(0f, 0.2f, 1f, 1f);
 
     #endregion
 

@@ -225,7 +225,7 @@ public class UpgradePerksController : MonoBehaviour
 
     private float GetNormalisedPosition()
     {
-        return tray.anchoredPosition.x / -sizeRect.rect.size.x;
+        return tray.anchoredPosition.x / (-sizeRect.rect.size.x - 60f);
     }
 
     private void SetPosition(float val)
