@@ -167,9 +167,6 @@ public class NavigationManager : MonoBehaviour
 
     private void Start()
     {
-        // A copy being destroyed adds no handlers, as OnDestroy removes none for it.
-        if (isDestroying)
-            return;
         ProfileBar.onBackClicked += BackLocal;
         ProfileBar.onHomeClicked += ToHome;
         SceneManager.sceneLoaded += SceneLoaded;

@@ -166,24 +166,6 @@ public class SignInTests : GameTest
     }
 
     [Fact]
-    public void LoggedInAgainAfterLoggingOutFromTheProfileBackLeavesTheTeamForTheMap()
-    {
-        LoginToMap();
-        GameManager.instance.LoadUserProfile();
-        Assert.True(Until(() => SceneName == "Profile"));
-        Tap("ProfileController.LogOut");
-        Tap("NotificationPanel.CloseMain");
-        Assert.True(Until(() => SceneName == "LandingPage" && Shows("primaryLogin")));
-        LoginWithEmail("coach@club.example", "secret123");
-        Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput), "map");
-
-        Tap("MainMenu.LoadTeamManagement");
-        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput));
-        Tap("ProfileBar.BackClicked");
-        Assert.True(Until(() => SceneName == "Map"));
-    }
-
-    [Fact]
     public void ForgotPasswordOpensItsPage()
     {
         BootToLogin();

@@ -435,6 +435,16 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
+        /// <summary>
+        /// True when Destroy ends the behaviour or one of its parents at the end of this frame: as in Unity, where a
+        /// tap's Destroy ends the frame that it runs in, such a behaviour never starts.
+        /// </summary>
+        static bool EndsThisFrame(MonoBehaviour mb)
+        {
+            return destroyQueue.Any(p => p.Value <= time && (p.Key == (Object)mb
+                || p.Key is GameObject go && go.GetComponentsInChildren<MonoBehaviour>(true).Contains(mb)));
+        }
+
         static void Forget(Component c)
         {
             c.destroyed = true;
@@ -489,7 +499,7 @@ namespace UnityEngine
                 pendingStart.Clear();
                 foreach (MonoBehaviour mb in starting)
                 {
-                    if (mb.destroyed || mb.started) continue;
+                    if (mb.destroyed || mb.started || EndsThisFrame(mb)) continue;
                     if (!mb.isActiveAndEnabled) continue;
                     mb.started = true;
                     Message(mb, "Start");
