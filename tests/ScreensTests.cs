@@ -285,4 +285,46 @@ public class ScreensTests : GameTest
         Assert.False(Until(() => Shows("Step1"), 1));
         Assert.True(TutorialManager.instance.IsCompleted(SolmebexScenes.Profile, NavigationState.Default, false));
     }
+
+    [Fact]
+    public void ATutorialSkippedBeforeItsFirstStepStaysHiddenAndTheOneAfterSetupIsRecordedApart()
+    {
+        Club club = NewManager("coach@club.example", "secret123");
+        lock (State.Sync) club.SetupFinished = false;
+        BootToLogin();
+        LoginWithEmail("coach@club.example", "secret123");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "team setup");
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => Find<TutorialCanvasItem>() != null), "the tutorial before setup");
+        Tap("TutorialManager.CloseTutorial");
+        Tap("NotificationPanel.CloseSecondary");
+        Assert.False(Until(() => Shows("Step1"), 1));
+
+        Tap("ProfileBar.BackClicked");
+        Assert.True(Until(() => SceneName == "TeamSelect" && !GameManager.instance.loadingPanel.gameObject.activeSelf && GameManager.allowInput));
+        Tap("TeamSelectionController.FinishSetup");
+        Assert.True(Until(() => SceneName == "Map" && !GameManager.instance.loadingPanel.gameObject.activeSelf), "map");
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => Shows("Step1")), "the tutorial after setup");
+        Tap("TutorialManager.CloseTutorial");
+        Tap("NotificationPanel.CloseSecondary");
+        Assert.True(Until(() => !Shows("Step1") && GameManager.allowInput));
+        Tap("ProfileBar.HomeClicked");
+        Assert.True(Until(() => SceneName == "Map" && GameManager.allowInput));
+        Tap("ProfileBar.SettingsClicked");
+        Assert.True(Until(() => SceneName == "Settings"));
+        Assert.False(Until(() => Shows("Step1"), 1));
+    }
+
+    [Fact]
+    public void NewsPicturesStillLoadingWhenTheFixturesTabHidesThemLoadWhenTheNewsTabIsBack()
+    {
+        LoginToMap();
+        Tap("MainMenu.LoadFootballInfo");
+        Func<Image[]> pics = () => Find<FootballInfoSceneController>().GetComponentsInChildren<NewsfeedItemPic>().Select(n => Field<ImageURL>(n, "pic").GetComponent<Image>()).ToArray();
+        Assert.True(Until(() => Find<FootballInfoSceneController>() != null && pics().Length > 0));
+        Tap("FootballInfoSceneController.FixturesClicked");
+        Tap("FootballInfoSceneController.NewsFeedClicked");
+        Assert.True(Until(() => pics().All(p => p.sprite != null), 5));
+    }
 }

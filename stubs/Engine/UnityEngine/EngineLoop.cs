@@ -23,7 +23,7 @@ namespace UnityEngine
             public readonly List<Component> added = new List<Component>();
         }
 
-        class Timer { public float at; public Action action; }
+        class Timer { public float at; public Action action; public MonoBehaviour owner; public string method; }
 
         public const float FrameSeconds = 1f / 60f;
         internal static BuildContext building;
@@ -366,7 +366,12 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            After(delay, () => { if (!target.destroyed) Message(target, method); });
+            timers.Add(new Timer { at = time + delay, owner = target, method = method, action = () => { if (!target.destroyed) Message(target, method); } });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour target, string method)
+        {
+            timers.RemoveAll(t => t.owner == (object)target && t.method == method);
         }
 
         /// <summary>Runs an action after the given game seconds (the Animator's clip events use it).</summary>
@@ -430,6 +435,16 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
+        /// <summary>
+        /// True when Destroy ends the behaviour or one of its parents at the end of this frame: as in Unity, where a
+        /// tap's Destroy ends the frame that it runs in, such a behaviour never starts.
+        /// </summary>
+        static bool EndsThisFrame(MonoBehaviour mb)
+        {
+            return destroyQueue.Any(p => p.Value <= time && (p.Key == (Object)mb
+                || p.Key is GameObject go && go.GetComponentsInChildren<MonoBehaviour>(true).Contains(mb)));
+        }
+
         static void Forget(Component c)
         {
             c.destroyed = true;
@@ -484,7 +499,7 @@ namespace UnityEngine
                 pendingStart.Clear();
                 foreach (MonoBehaviour mb in starting)
                 {
-                    if (mb.destroyed || mb.started) continue;
+                    if (mb.destroyed || mb.started || EndsThisFrame(mb)) continue;
                     if (!mb.isActiveAndEnabled) continue;
                     mb.started = true;
                     Message(mb, "Start");
