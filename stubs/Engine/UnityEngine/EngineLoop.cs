@@ -366,7 +366,7 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            timers.Add(new Timer { at = time + delay, owner = target, method = method, action = () => { if (!target.destroyed) Message(target, method); } });
+            After(delay, () => { if (!target.destroyed) Message(target, method); }, target, method);
         }
 
         internal static void CancelInvoke(MonoBehaviour target, string method)
@@ -374,10 +374,10 @@ namespace UnityEngine
             timers.RemoveAll(t => t.owner == (object)target && t.method == method);
         }
 
-        /// <summary>Runs an action after the given game seconds (the Animator's clip events use it).</summary>
-        internal static void After(float seconds, Action action)
+        /// <summary>Runs an action after the given game seconds (the Animator's clip events use it); an Invoke names its owner and method.</summary>
+        internal static void After(float seconds, Action action, MonoBehaviour owner = null, string method = null)
         {
-            timers.Add(new Timer { at = time + seconds, action = action });
+            timers.Add(new Timer { at = time + seconds, action = action, owner = owner, method = method });
         }
 
         /// <summary>Runs an action on the main thread at the start of the next frame (thread-safe).</summary>
